@@ -9,7 +9,7 @@ using System;
 using NoSuchStudio.Localization;
 using NoSuchStudio.Localization.Source;
 using UnityEngine;
-using UnityEngine.SceneManagement;
+using UnitySceneManager = UnityEngine.SceneManagement.SceneManager;
 
 public static class Program
 {
@@ -28,8 +28,8 @@ public static class Program
     public static int Main(string[] args)
     {
         int frames = args.Length > 0 ? int.Parse(args[0]) : 600;
-        SceneManager.BuildScenes.AddRange(Scenes);
-        SceneManager.StartWith("Boot");
+        UnitySceneManager.BuildScenes.AddRange(Scenes);
+        UnitySceneManager.StartWith("Boot");
 
         var bootObject = new GameObject("Boot");
         bootObject.SetActive(false);
@@ -43,7 +43,7 @@ public static class Program
         for (int frame = 0; frame < frames && !Application.HasQuit; frame++)
             EngineLoop.Step();
 
-        Console.WriteLine($"Stopped after {Time.frameCount} frames in scene {SceneManager.GetActiveScene().name}; {EngineLoop.Exceptions.Count} exception(s).");
+        Console.WriteLine($"Stopped after {Time.frameCount} frames in scene {UnitySceneManager.GetActiveScene().name}; {EngineLoop.Exceptions.Count} exception(s).");
         return EngineLoop.Exceptions.Count == 0 ? 0 : 1;
     }
 }

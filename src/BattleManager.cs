@@ -11,8 +11,8 @@ using UnityEngine;
 
 public class BattleManager : MonoBehaviour
 {
-    public ShapesManager shapesManager;
-    public GoalManager goalManager;
+    public Oracle shapesManager;
+    public SessionGoalManager goalManager;
     public GameObject EnemyRival;
     public GameObject PlayerRival;
     public M3BattleRivalParameters BattleJake1;
@@ -103,8 +103,8 @@ public class BattleManager : MonoBehaviour
         // The hero gets a fresh parameter instance each battle, built from the active player's
         // attack and HP.
         M3BattleRivalParameters parameters = ScriptableObject.CreateInstance<M3BattleRivalParameters>();
-        parameters.Attack = ActivePlayer.M3BattleAttack;
-        parameters.MaxEnergy = ActivePlayer.M3BattleHP;
+        parameters.Attack = SessionPlayerProfile.active.battle_attack;
+        parameters.MaxEnergy = SessionPlayerProfile.active.battle_energy;
 
         return parameters;
     }
@@ -179,7 +179,7 @@ public class BattleManager : MonoBehaviour
 
         enemy.SetEnergy(enemy.GetEnergy() - attack);
         // Each landed hero hit also counts toward the goal.
-        goalManager.Conquered(null);
+        goalManager.ConqueredBoss();
         shaker.TriggerShake();
         EnemyHitParticles.SetActive(true);
         enemy.ShowFloatingHit(-attack);
@@ -252,7 +252,7 @@ public class BattleManager : MonoBehaviour
 
             // The board stops; the loss screen's skip moves to the next level, and its retry
             // restarts and resumes the board.
-            shapesManager.StopPlayingMatch3();
+            shapesManager.PausePlay();
 
             SoundManager.PlayNewMusic("Audio Source Defeat");
             soundManager.PlaySound("defeat");
@@ -300,12 +300,12 @@ public class BattleManager : MonoBehaviour
 
     private void NextLevel()
     {
-        shapesManager.NextLevel();
+        shapesManager.OnSkip();
     }
 
     private void RetryBattle()
     {
-        shapesManager.Restart();
+        shapesManager.RetryLevel();
         shapesManager.ResumePlay();
     }
 

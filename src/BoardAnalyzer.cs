@@ -33,8 +33,8 @@ public class BoardAnalyzer : MonoBehaviour
     public PathFinder      pathFinder;
     public PathFinderExt   pathFinderExt;
     public PathFinderLoop  pathFinderLoop;
-    public SwapKeyHint     swapKeyHint;
-    public SwapEggHint     swapEggHint;
+    public SwapHintManager      swapKeyHint;
+    public SwapHintManagerGlass swapEggHint;
     public Oracle          oracle;
     public MissingGoalHL   missingGoalHL;
 

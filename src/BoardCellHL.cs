@@ -10,7 +10,7 @@ using UnityEngine;
 
 public class BoardCellHL : MonoBehaviour
 {
-    public Board board;
+    public SessionBoard board;
     public ObjectPool pool;
     public PowerUp activePowerUp = PowerUp.None;
 

@@ -1,6 +1,6 @@
 /*
  * Drives the in-level UI of the box puzzle: the menu, the level and score labels, and floating
- * score pop-ups. Score text is always read from ActivePlayer.score rather than from a parameter,
+ * score pop-ups. Score text is always read from the profile's score rather than from a parameter,
  * so the player's score must be updated before UpdateScore or ResetLevel is called. Hajimete
  * prepares the labels when a level begins and clears tutorial boxes from the scene.
  */
@@ -31,7 +31,7 @@ public class BoxtrapUIController : MonoBehaviour {
 		Board.RetryLevel();
 		this.HideMenu();
 		// Read after RetryLevel so the label shows the score as the retry left it.
-		this.LabelScore.text = ActivePlayer.score.ToString();
+		this.LabelScore.text = SessionPlayerProfile.active.score.ToString();
 	}
 
 	public void ExitLevel(){
@@ -43,7 +43,7 @@ public class BoxtrapUIController : MonoBehaviour {
 	/// score is only the amount shown in the pop-up; the label shows the player's total.
 	/// </summary>
 	public void UpdateScore(int score, Vector2 pos){
-		LabelScore.text = ActivePlayer.score.ToString();
+		LabelScore.text = SessionPlayerProfile.active.score.ToString();
 
 		GameObject popscore = (GameObject) GameObject.Instantiate(PopScorePrefab, pos, Quaternion.identity);
 		popscore.transform.SetParent(LabelScore.transform.parent.transform, true);
@@ -67,12 +67,12 @@ public class BoxtrapUIController : MonoBehaviour {
 	}
 
 	public void UpdateScore(){
-		LabelScore.text = ActivePlayer.score.ToString();
+		LabelScore.text = SessionPlayerProfile.active.score.ToString();
 	}
 
 	public void Hajimete(int level){
 		LabelLevel.text = level.ToString();
-		LabelScore.text = ActivePlayer.score.ToString();
+		LabelScore.text = SessionPlayerProfile.active.score.ToString();
 		HideMenu();
 
 		// FindObjectsOfType skips inactive objects, so boxes that are already hidden are not found

@@ -1,6 +1,6 @@
 /*
  * Turns a level button's activation into a board reveal. ButtonClick is a UnityEvent that carries
- * a Board and an action index, and each instance subscribes its own handler when it is
+ * a SessionBoard and an action index, and each instance subscribes its own handler when it is
  * constructed, so invoking it always runs the built-in switch. That switch is the only place that
  * ties an index to concrete coordinates. The index stored beside the event in a level asset
  * therefore selects one fixed reveal set. Indices 0 to 2 reveal whole columns; the rest pass a
@@ -22,7 +22,7 @@ public class ButtonActions : MonoBehaviour
     /// persistent and runtime listeners.
     /// </summary>
     [Serializable]
-    public class ButtonClick : UnityEvent<Board, int>
+    public class ButtonClick : UnityEvent<SessionBoard, int>
     {
         /// <summary>
         /// Subscribing in the constructor attaches the handler to every instance built through this
@@ -37,7 +37,7 @@ public class ButtonActions : MonoBehaviour
         /// Maps the index to a fixed reveal whatever the level's size. An index outside 0 to 38
         /// matches no case and changes nothing.
         /// </summary>
-        void OnActivated(Board board, int actionIndex)
+        void OnActivated(SessionBoard board, int actionIndex)
         {
             switch (actionIndex)
             {

@@ -1,5 +1,5 @@
 /*
- * Lights one more candle each time this starts, counting through ActivePlayer.CandlesOn and
+ * Lights one more candle each time this starts, counting through PlayerProfile.CandlesOn and
  * clamping to the number of candles.
  */
 using UnityEngine;
@@ -12,9 +12,9 @@ public class CandleManager : MonoBehaviour {
             go.SetActive(false);
         }
 
-        ActivePlayer.CandlesOn++;
+        SessionPlayerProfile.PlayerProfile.CandlesOn++;
         // With 5 candles and CandlesOn at 7, all five are lit.
-        int count = Mathf.Clamp(ActivePlayer.CandlesOn, 0, candles.Length);
+        int count = Mathf.Clamp(SessionPlayerProfile.PlayerProfile.CandlesOn, 0, candles.Length);
 
         for(int i = 0; i < count; i++) {
             candles[i].SetActive(true);

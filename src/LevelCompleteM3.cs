@@ -2,7 +2,7 @@
  * Runs the match-3 win sequence. TurnOn waits out a panel fade, scatters sparkles, and slides and
  * fades a message; TurnOn2 then opens the results window. TurnOn2 compares the moves and power-up
  * counts from shapesManager and powerUpManager against the star rules, records newly earned stars
- * on ActivePlayer and saves. The static Show methods find the scene object named LevelComplete,
+ * on the profile and saves. The static Show methods find the scene object named LevelComplete,
  * store the continue and retry callbacks, and start the sequence. The button handlers call the
  * stored callback and then tear everything down.
  */
@@ -20,7 +20,7 @@ public class LevelCompleteM3 : MonoBehaviour
     public delegate void OnRetryEvent();
     public OnRetryEvent OnRetry {get;set;}
 
-    public ShapesManager shapesManager;
+    public Oracle shapesManager;
     public PowerUpManager powerUpManager;
 
     public Image window;
@@ -89,33 +89,33 @@ public class LevelCompleteM3 : MonoBehaviour
         Star2.SetActive(false);
         Star3.SetActive(false);
 
-        int btLevel = shapesManager.GetLevelTrack();
+        int btLevel = shapesManager.GetLevel();
         // Each star is shown still if it was earned on an earlier clear, animated and saved on
-        // ActivePlayer if it is earned now, and left hidden otherwise.
-        if(ActivePlayer.HasStar(btLevel, 1)) {
+        // the active profile if it is earned now, and left hidden otherwise.
+        if(SessionPlayerProfile.active.HasStar(btLevel - 1, 1)) {
             Star1.SetActive(true);
         }else if(GotStar(1)) {
-            ActivePlayer.SetGotStar(btLevel, 1);
+            SessionPlayerProfile.active.SetGotStar(btLevel - 1, 1);
             ShowAnimated(Star1, GrayStar1);
         }
-        if(ActivePlayer.HasStar(btLevel, 2)) {
+        if(SessionPlayerProfile.active.HasStar(btLevel - 1, 2)) {
             Star2.SetActive(true);
         }else if(GotStar(2)) {
-               ActivePlayer.SetGotStar(btLevel, 2);
+               SessionPlayerProfile.active.SetGotStar(btLevel - 1, 2);
                ShowAnimated(Star2, GrayStar2);
         }
-        if (ActivePlayer.HasStar(btLevel, 3)) {
+        if (SessionPlayerProfile.active.HasStar(btLevel - 1, 3)) {
             Star3.SetActive(true);
         }else if(GotStar(3)) {
-               ActivePlayer.SetGotStar(btLevel, 3);
+               SessionPlayerProfile.active.SetGotStar(btLevel - 1, 3);
                ShowAnimated(Star3, GrayStar3);
         }
 
         LevelTrack.text = btLevel + "/100";
-        Moves.text = shapesManager.GetMovesCount().ToString();
-        MovesTarget.text = shapesManager.GetTargetMovesCount().ToString();
+        Moves.text = shapesManager.board.swapper.swapCount.ToString();
+        MovesTarget.text = LevelStarMoves.Get(btLevel).ToString();
         PowerUpsCount.text = powerUpManager.GetPowerCounter().ToString();
-        ActivePlayer.Save();
+        SessionPlayerProfile.WriteActivePlayer();
     }
 
     /// <summary>
@@ -128,7 +128,7 @@ public class LevelCompleteM3 : MonoBehaviour
             case 1:
                 return true;
             case 2:
-                return shapesManager.GetMovesCount() <= shapesManager.GetTargetMovesCount();
+                return shapesManager.board.swapper.swapCount <= LevelStarMoves.Get(shapesManager.GetLevel());
             case 3:
                 return powerUpManager.GetPowerCounter() == 0;
         }

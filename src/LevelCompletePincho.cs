@@ -66,13 +66,13 @@ public class LevelCompletePincho : MonoBehaviour
 		// labels read +1500 and 4500.
 		int pcShare = 1500;
 
-		ActivePlayer.score += pcShare;
-		int pcTotal = ActivePlayer.score;
+		SessionPlayerProfile.active.score += pcShare;
+		int pcTotal = SessionPlayerProfile.active.score;
 		
 		LabelScorePlus.text = MiscStrings.Get("puzzle-score-plus") + pcShare;
 		LabelScoreTotal.text = MiscStrings.Get("puzzle-score-updated") + pcTotal;
 		
-        ActivePlayer.Save();
+        SessionPlayerProfile.WriteActivePlayer();
     }
 
 
@@ -81,7 +81,7 @@ public class LevelCompletePincho : MonoBehaviour
         message.SetActive(false);
         window.gameObject.SetActive(true);
 
-        ActivePlayer.Save();
+        SessionPlayerProfile.WriteActivePlayer();
     }
 
 

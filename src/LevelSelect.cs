@@ -1,7 +1,7 @@
 /*
  * Lets the player jump to any of 100 match-3 levels. A dropdown lists 1 to 100, and the chosen
- * text becomes an Addressables key that is loaded asynchronously into shapesManager. Play is
- * paused while the asset loads, then resumed with the panel closed once loading completes.
+ * text is the level number that shapesManager loads from the level store. Play is paused while
+ * the level loads, then resumed with the panel closed.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -13,8 +13,8 @@ using UnityEngine.ResourceManagement.AsyncOperations;
 public class LevelSelect : MonoBehaviour
 {
     public GameObject panel;
-    public ShapesManager shapesManager;
-    public Board board;
+    public Oracle shapesManager;
+    public SessionBoard board;
     public Dropdown field;
 
     void Start() {
@@ -52,28 +52,24 @@ public class LevelSelect : MonoBehaviour
     }
     public void GotoLevel() {
         int ListIndex = field.value;
-        // Uses the option text rather than the index, so option 0 maps to "1" and loads
-        // Assets/Levels/M3/1.asset.
+        // Uses the option text rather than the index, so option 0 maps to "1" and loads level 1.
         string Selection = field.options[ListIndex].text;
         GotoLevel(Selection);
     }
     public void GotoLevel(string levelName) {
-        LoadM3Level("Assets/Levels/M3/" + levelName + ".asset");
+        LoadM3Level(levelName);
     }
 
     void LoadM3Level(string levelName)
     {
         shapesManager.PausePlay();
 
-        // The callback runs later, so the level swap, the resume and the panel close all wait for
-        // the asset; until then play stays paused.
-        Addressables.LoadAssetAsync<M3Level>(levelName).Completed += (AsyncOperationHandle<M3Level> LoadedObj) => 
-        {
-            shapesManager.LoadLevel(LoadedObj.Result);
-            shapesManager.ResumePlay();
-            
-            panel.SetActive(false);
-        };
+        // The level comes from the level store (lv/lv-N) through the oracle, so it is in place
+        // when GotoLevel returns and play resumes at once.
+        shapesManager.GotoLevel(int.Parse(levelName));
+        shapesManager.ResumePlay();
+
+        panel.SetActive(false);
 
     }
 

@@ -1,6 +1,6 @@
 /*
  * Runs the match-3 options panel. Show loads the player's options and stats into the controls, the
- * slider edits the held options, and Apply saves them to ActivePlayer and tells shapesManager to
+ * slider edits the held options, and Apply saves them to the profile and tells shapesManager to
  * reload them. Cancel, reset and exit all go through ApplyConfigureOptions before closing.
  */
 using UnityEngine;
@@ -11,7 +11,7 @@ using TMPro;
 
 public class M3OptionsManager : MonoBehaviour
 {
-    public ShapesManager shapesManager;
+    public Oracle shapesManager;
     public GameObject container;
     public Slider sliderHints;
     public GameObject buttonSelectLevel;
@@ -20,25 +20,25 @@ public class M3OptionsManager : MonoBehaviour
     public TMP_Text labelHP;
     public TMP_Text labelPowerRate;
 
-    public Match3Options M3Options = new Match3Options();
+    public SessionPlayerProfile.M3Config M3Options = new SessionPlayerProfile.M3Config();
 
     public void Show() {
-        M3Options = ActivePlayer.M3Options;
+        M3Options = SessionPlayerProfile.active.m3Config;
 
-        sliderHints.value = M3Options.PotentialMatchesSpeed;
+        sliderHints.value = M3Options.hintSpeed;
         
         container.SetActive(true);
 
-        labelAttack.text = ActivePlayer.M3BattleAttack.ToString();
-        labelHP.text = ActivePlayer.M3BattleHP.ToString();
-        labelPowerRate.text = ActivePlayer.M3PowerUpLoadingSpeed.ToString();
+        labelAttack.text = SessionPlayerProfile.active.battle_attack.ToString();
+        labelHP.text = SessionPlayerProfile.active.battle_energy.ToString();
+        labelPowerRate.text = SessionPlayerProfile.active.battle_power_rate.ToString();
 
         buttonSelectLevel.SetActive(false);
         buttonSlowAction.SetActive(false);
     }
     public void ApplyConfigureOptions() {
-        ActivePlayer.M3Options = M3Options;
-        ActivePlayer.Save();
+        SessionPlayerProfile.active.m3Config = M3Options;
+        SessionPlayerProfile.WriteActivePlayer();
         shapesManager.UpdateConfigureOptions();
     }
     public void CancelConfigureOptions() {
@@ -48,16 +48,16 @@ public class M3OptionsManager : MonoBehaviour
     }
     public void AdjustPotentialMatchesSpeed(float value) {
         // Slider values below 0.1 become 0; others are truncated, so 2.7 becomes 2.
-        M3Options.PotentialMatchesSpeed = value < 0.1f ? 0 : (int)value;
+        M3Options.hintSpeed = value < 0.1f ? 0 : (int)value;
     }
     public void ResetLevel() {
         CancelConfigureOptions();
-        shapesManager.Restart();
+        shapesManager.RetryLevel();
         shapesManager.ResumePlay();
     }
     public void ExitLevel() {
         CancelConfigureOptions();
-        shapesManager.StopPlayingMatch3();
+        shapesManager.PausePlay();
         // All tweens are killed before the scene change, so none keeps running on objects the menu
         // scene no longer has.
         DOTween.KillAll();

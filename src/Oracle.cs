@@ -694,6 +694,43 @@ public class Oracle : MonoBehaviour {
 		RetryLevel();
 	}
 
+	/// <summary>
+	/// Pausing stops the timer and board input; resuming turns them back on without restarting the
+	/// time or move limits, unlike ActivateObjects(true).
+	/// </summary>
+	public void PausePlay ()
+	{
+		timer.Pause();
+		ActivateObjects(false);
+	}
+
+	public void ResumePlay ()
+	{
+		board.swapper.gameObject.SetActive(true);
+		board.cellHover.gameObject.SetActive(true);
+		powerDashboard.gameObject.SetActive(true);
+		timer.Resume();
+	}
+
+	/// <summary>
+	/// Drops the hint on show and has the potential matches worked out again.
+	/// </summary>
+	public void ResetHints ()
+	{
+		board.potentialMatchesHL.Deactivate();
+		board.potentialMatches.IsDirty = true;
+	}
+
+	/// <summary>
+	/// Reloads the saved match-3 settings into the options manager, which then applies the hint
+	/// speed to the board.
+	/// </summary>
+	public void UpdateConfigureOptions ()
+	{
+		options.Hajimete();
+		options.Deactivate();
+	}
+
 	public void OnGotoHideout ()
 	{
 		SceneManager.GotoScene(Scene.Store);
@@ -1112,7 +1149,7 @@ public class Oracle : MonoBehaviour {
 
 	public bool HasToShowTutorial ()
 	{
-		return (board.layout.tutorial != LevelLayout.Tutorial.NONE);
+		return (board.layout.tutorial != Tutorial.TutorialType.NONE);
 	}
 
 	/// <summary>
@@ -1481,7 +1518,7 @@ public class Oracle : MonoBehaviour {
 
 	bool IsBattle ()
 	{
-		return board.layout.boss != LevelLayout.Boss.NONE;
+		return board.layout.boss != SessionBoss.Type.NONE;
 	}
 
 	public bool IsAcademyLevel ()

@@ -340,7 +340,7 @@ public class PopupText : MonoBehaviour
 
     private void AwardLoot(LootAction loot)
     {
-        ActivePlayer.AwardLoot(loot);
+        SessionPlayerProfile.active.AwardLoot(loot);
     }
     public void ClickedAnswer(int PickedAnswerIndex)
     {
@@ -369,7 +369,7 @@ public class PopupText : MonoBehaviour
         {
             // Correct Answer
             LastAnswerOK = true;
-            // Loot is awarded before the reward line is built, so the ActivePlayer stats already
+            // Loot is awarded before the reward line is built, so the active profile's stats already
             // include the improvement that ShowLastRewardText subtracts back out.
             if (msg.Loot != LootAction.NONE)
             {
@@ -377,7 +377,7 @@ public class PopupText : MonoBehaviour
             }
             LoadMessageForCorrectAnswer(msg);
             PlaySound("CorrectAnswer");
-            ActivePlayer.score += 1000;
+            SessionPlayerProfile.active.score += 1000;
             HideAnswerPicker();
             HideLootBox();
             yield return new WaitForSeconds(1.0f);
@@ -500,18 +500,18 @@ public class PopupText : MonoBehaviour
         {
             case LootAction.HP:
                 target = MiscStrings.Get("powerup-hp-caption");
-                before = ActivePlayer.M3BattleHP - ActivePlayer.M3BattleHP_Improvement;
-                after = ActivePlayer.M3BattleHP;
+                before = SessionPlayerProfile.active.battle_energy - SessionPlayerProfile.PlayerProfile.M3BattleHP_Improvement;
+                after = SessionPlayerProfile.active.battle_energy;
                 break;
             case LootAction.ATTACK:
                 target = MiscStrings.Get("powerup-attack-caption");
-                before = ActivePlayer.M3BattleAttack - ActivePlayer.M3BattleAttack_Improvement;
-                after = ActivePlayer.M3BattleAttack;
+                before = SessionPlayerProfile.active.battle_attack - SessionPlayerProfile.PlayerProfile.M3BattleAttack_Improvement;
+                after = SessionPlayerProfile.active.battle_attack;
                 break;
             case LootAction.POWERUP:
                 target = MiscStrings.Get("powerup-loading-speed-caption");
-                before = ActivePlayer.M3PowerUpLoadingSpeed - ActivePlayer.M3PowerUpLoadingSpeed_Improvement;
-                after = ActivePlayer.M3PowerUpLoadingSpeed;
+                before = SessionPlayerProfile.active.battle_power_rate - SessionPlayerProfile.PlayerProfile.M3PowerUpLoadingSpeed_Improvement;
+                after = SessionPlayerProfile.active.battle_power_rate;
                 break;
         }
         LastRewardText.text = string.Format("<b>{0}</b>: {1} >> <#00FF29>{2}</color>", target, before, after);

@@ -52,7 +52,7 @@ public class PowerUpManager : MonoBehaviour
     public BattleManager battleManager;
     public MouseHL mouseHL;
     public BoardCellHL boardCellHL;
-    public ShapesManager shapesManager;
+    public Oracle shapesManager;
     public SoundManager soundManager;
 
     void Start()
@@ -82,7 +82,7 @@ public class PowerUpManager : MonoBehaviour
         // Each removed candy adds loading speed × 0.00005. At speed 100 that is 0.005, so 40
         // candies reach the 0.20 needed for the first button. No charge is gained while the
         // power-up container is hidden.
-        ChargeLevel += ActivePlayer.M3PowerUpLoadingSpeed * 0.00005f;
+        ChargeLevel += SessionPlayerProfile.active.battle_power_rate * 0.00005f;
         UpdateButtonsState();
     }
 
@@ -146,15 +146,15 @@ public class PowerUpManager : MonoBehaviour
 
     private void ActivatePower(PowerUp power)
     {
-        if (!shapesManager.CanUsePowerUps())
+        if (!shapesManager.board.IsPowerUpAllowed())
         {
             soundManager.PlaySound("power-failed");
             return;
         }
         // A half-made selection on the board is cleared so the next tap targets the power.
-        if (shapesManager.GetState() == GameState.SelectionStarted)
+        if (shapesManager.board.swapper.GetState() == GameState.SelectionStarted)
         {
-            shapesManager.ClearState();
+            shapesManager.board.swapper.CancelSelection();
         }
         ActivePowerUp = power;
         // All power buttons lock while a power is armed; only Cancel is offered.
@@ -227,17 +227,17 @@ public class PowerUpManager : MonoBehaviour
             // A button is usable only when the charge is strictly above its threshold. Slots 0 to
             // 2 also need a board that is not clear, slot 3 additionally needs no single-use
             // chargers, and slots 4 and 5 need a battle.
-            var active = _ChargeLevel > PowerThreshold[i] && !shapesManager.IsClearBoard();
+            var active = _ChargeLevel > PowerThreshold[i] && shapesManager.board.IsColumnChangeAllowed();
             Buttons[i].GetComponent<Button>().interactable = active;
         }
-        Buttons[3].GetComponent<Button>().interactable = _ChargeLevel > PowerThreshold[3] && !shapesManager.IsClearBoard() && shapesManager.board.GetChargableCount(ChargerType.SingleUse) == 0;
-        Buttons[4].GetComponent<Button>().interactable = _ChargeLevel > PowerThreshold[4] && shapesManager.IsBattle();
-        Buttons[5].GetComponent<Button>().interactable = _ChargeLevel > PowerThreshold[5] && shapesManager.IsBattle();
+        Buttons[3].GetComponent<Button>().interactable = _ChargeLevel > PowerThreshold[3] && shapesManager.board.IsColumnChangeAllowed() && shapesManager.board.GetChargableCount(ChargerType.SingleUse) == 0;
+        Buttons[4].GetComponent<Button>().interactable = _ChargeLevel > PowerThreshold[4] && shapesManager.board.IsInBattle();
+        Buttons[5].GetComponent<Button>().interactable = _ChargeLevel > PowerThreshold[5] && shapesManager.board.IsInBattle();
     }
 
     public void UpdatePowerUpLoadingSpeedLabel()
     {
-        PowerUpUnlockerText.text = ActivePlayer.M3PowerUpLoadingSpeed.ToString();
+        PowerUpUnlockerText.text = SessionPlayerProfile.active.battle_power_rate.ToString();
     }
 
     private void SetButtonsActive(bool activeState)
@@ -245,11 +245,11 @@ public class PowerUpManager : MonoBehaviour
         for (int i = 0; i < 3; i++)
         {
             // Same conditions as UpdateButtonsState, with the charge test replaced by activeState.
-            Buttons[i].GetComponent<Button>().interactable = activeState && !shapesManager.IsClearBoard();
+            Buttons[i].GetComponent<Button>().interactable = activeState && shapesManager.board.IsColumnChangeAllowed();
         }
-        Buttons[3].GetComponent<Button>().interactable = activeState && !shapesManager.IsClearBoard() && shapesManager.board.GetChargableCount(ChargerType.SingleUse) == 0;
-        Buttons[4].GetComponent<Button>().interactable = activeState && shapesManager.IsBattle();
-        Buttons[5].GetComponent<Button>().interactable = activeState && shapesManager.IsBattle();
+        Buttons[3].GetComponent<Button>().interactable = activeState && shapesManager.board.IsColumnChangeAllowed() && shapesManager.board.GetChargableCount(ChargerType.SingleUse) == 0;
+        Buttons[4].GetComponent<Button>().interactable = activeState && shapesManager.board.IsInBattle();
+        Buttons[5].GetComponent<Button>().interactable = activeState && shapesManager.board.IsInBattle();
     }
 
     public void Restart()

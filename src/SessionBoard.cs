@@ -58,6 +58,9 @@ public class SessionBoard : MonoBehaviour
     // The layout for the level
     public BoardLayout layout;
 
+    public int Rows => layout.Rows;
+    public int Columns => layout.Cols;
+
     // Places where the player can put its mouse
     public CellHover cellHover;
 
@@ -911,7 +914,7 @@ public class SessionBoard : MonoBehaviour
         SetBackground(row, col, BackgroundSet.Entry.TILE_BACKGROUND, removeOldBackground);
     }
 
-    public void SetBackground(int row, int col, BackgroundSet.Entry backgroundEntry, bool removeOldBackground)
+    public void SetBackground(int row, int col, BackgroundSet.Entry backgroundEntry, bool removeOldBackground = true)
     {
         // Check how things were before
         GameObject oldBackground = backgrounds[row, col];
@@ -2124,6 +2127,26 @@ public class SessionBoard : MonoBehaviour
         filler.IsNewCandyAllowed = FillerOldAllowedValue;
     }
 
+    /// <summary>
+    /// Level button actions (ButtonActions): reveal the listed cells, or every cell of a column.
+    /// Cells outside the layout are skipped by RevealCell.
+    /// </summary>
+    public void ButtonActionRevealCells(List<(int, int)> cells)
+    {
+        foreach ((int row, int col) in cells)
+        {
+            callbacks.RevealCell(row, col);
+        }
+    }
+
+    public void ButtonActionRevealColumn(int col)
+    {
+        for (int row = 0; row < layout.Rows; row++)
+        {
+            callbacks.RevealCell(row, col);
+        }
+    }
+
     private bool CanReceiveCandyAtStart(int row, int column)
     {
         // A cell starts with a candy when its tile is visible, it has no piece yet, it is not
@@ -2251,6 +2274,25 @@ public class SessionBoard : MonoBehaviour
         // Any piece carrying a NeoCharger counts, such as the absorbers, cannons and battle
         // shooters FillExtras sets up. Cells outside the layout answer false.
         return IsCellInRange(row, column) && shapes[row, column] != null && shapes[row, column].GetComponent<NeoCharger>() != null;
+    }
+
+    public int GetChargablesCountInRow(int row)
+    {
+        return Enumerable.Range(0, Columns).Count(column => IsChargable(row, column));
+    }
+
+    public int GetChargablesCountInColumn(int column)
+    {
+        return Enumerable.Range(0, Rows).Count(row => IsChargable(row, column));
+    }
+
+    /// <summary>
+    /// The board's chargers carry no kind, and SingleUse is the only kind there is, so every
+    /// charger on the board counts.
+    /// </summary>
+    public int GetChargableCount(ChargerType type)
+    {
+        return Enumerable.Range(0, Rows).Sum(GetChargablesCountInRow);
     }
 
     public bool IsAnyKey(int row, int column)
@@ -4430,6 +4472,6 @@ public class SessionBoard : MonoBehaviour
     {
         // Any layout with a boss counts as a battle, which changes the scaling and the vertical
         // shift in CenterOnScreen.
-        return layout.boss != BoardLayout.Boss.NONE;
+        return layout.boss != SessionBoss.Type.NONE;
     }
 }

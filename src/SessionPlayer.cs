@@ -91,7 +91,7 @@ public class SessionPlayer : MonoBehaviour
         // The layout's boss type decides the whole battle side: None hides every battle widget,
         // and any other type sets it up.
         currentBossType = board.layout.boss; 
-        if(currentBossType == SessionBoss.Type.None)
+        if(currentBossType == SessionBoss.Type.NONE)
         {
             this.Deactivate();
         }

@@ -166,6 +166,18 @@ public class SessionPlayerProfile : MonoBehaviour
         public int battle_energy = DEFAULT_BATTLE_ENERGY;
         public int battle_attack       = DEFAULT_BATTLE_ATTACK;
         public int battle_power_rate   = DEFAULT_BATTLE_POWER_RATE;
+        /// <summary>
+        /// Steps that AwardLoot adds to battle_energy, battle_attack and battle_power_rate.
+        /// </summary>
+        public static int M3BattleHP_Improvement = 100;
+        public static int M3BattleAttack_Improvement = 1;
+        public static int M3PowerUpLoadingSpeed_Improvement = 1;
+        /// <summary>
+        /// Kept for the session only, not saved: the dialogue typing sound (0 off, above 0 on) and
+        /// the number of menu candles lit so far.
+        /// </summary>
+        public static int typewritersound = 1;
+        public static int CandlesOn;
 
         public static int MAX_STARS_PER_LEVEL = 5;
         /// <summary>
@@ -414,6 +426,19 @@ public class SessionPlayerProfile : MonoBehaviour
         
             powerupDashboard[index] = value;
         }       
+
+        /// <summary>
+        /// A dialogue reward raises one battle stat by its improvement step; NONE changes nothing.
+        /// </summary>
+        public void AwardLoot(LootAction loot)
+        {
+            switch (loot)
+            {
+                case LootAction.HP: battle_energy += M3BattleHP_Improvement; break;
+                case LootAction.ATTACK: battle_attack += M3BattleAttack_Improvement; break;
+                case LootAction.POWERUP: battle_power_rate += M3PowerUpLoadingSpeed_Improvement; break;
+            }
+        }
 
 
         #region TUTORIALS    
@@ -667,7 +692,7 @@ public class SessionPlayerProfile : MonoBehaviour
     /// with 1280 by 720 gives a 1280x720 window. Windowed with width 0 only leaves fullscreen.
     /// Fullscreen takes the monitor's current resolution.
     /// </summary>
-    static void ApplyActivePlayerOptions()
+    public static void ApplyActivePlayerOptions()
     {
         Screen.fullScreen = active.globalConfig.Fullscreen;
         if (active.globalConfig.Fullscreen == false && active.globalConfig.WindowWidth > 0)

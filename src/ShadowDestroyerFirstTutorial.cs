@@ -7,7 +7,7 @@ using UnityEngine;
 
 public class ShadowDestroyerFirstTutorial : MonoBehaviour
 {
-    public ShapesManager shapesManager;
+    public Oracle shapesManager;
     private bool activated;
     
     // Start is called before the first frame update
@@ -29,7 +29,7 @@ public class ShadowDestroyerFirstTutorial : MonoBehaviour
             return;
         }
 
-        if (shapesManager.GetMovesCount() > 0)
+        if (shapesManager.board.swapper.swapCount > 0)
         {
             this.GetComponent<TutorialBox>().Deactivate();
             activated = false;

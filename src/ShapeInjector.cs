@@ -9,7 +9,7 @@ using UnityEngine;
 
 public class ShapeInjector : MonoBehaviour
 {
-    public Board board;
+    public SessionBoard board;
     private readonly List<(int, int)> path = new List<(int, int)>();
     private (int, int) injectionCell;
 

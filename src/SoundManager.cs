@@ -33,7 +33,7 @@ public class SoundManager : MonoBehaviour {
 
     public void PlaySound(string clipId) {
         if (soundTable.TryGetValue(clipId, out var clip)) {
-            EazySoundManager.PlaySound(clip, ActivePlayer.GlobalOptions.SoundVolume);
+            EazySoundManager.PlaySound(clip, SessionPlayerProfile.active != null ? SessionPlayerProfile.active.globalConfig.SoundVolume : SessionPlayerProfile.DEFAULT_SOUND_VOLUME);
         }
         else {
             Debug.LogWarning("Sound not found: " + clipId + ". Perhaps you forgot to assign it in the inspector?");
@@ -82,14 +82,14 @@ public class SoundManager : MonoBehaviour {
         else {
             if (AudioSourcePlaying == null) {
                 Debug.Log("Nothing previously playing. So play this immediately: "+AudioSourceNew.clip.name);
-                AudioSourceNew.volume = ActivePlayer.GlobalOptions.MusicVolume;
+                AudioSourceNew.volume = SessionPlayerProfile.active != null ? SessionPlayerProfile.active.globalConfig.MusicVolume : SessionPlayerProfile.DEFAULT_MUSIC_VOLUME;
                 AudioSourceNew.Play();
             }
             else {
                 if (!AudioSourcePlaying.clip.name.Equals(AudioSourceNew.clip.name)) {
                     
                     Debug.Log("Previously playing: "+ AudioSourcePlaying.clip.name + ". Now play: "+ AudioSourceNew.clip.name);
-                    AudioSourceNew.volume = ActivePlayer.GlobalOptions.MusicVolume;
+                    AudioSourceNew.volume = SessionPlayerProfile.active != null ? SessionPlayerProfile.active.globalConfig.MusicVolume : SessionPlayerProfile.DEFAULT_MUSIC_VOLUME;
                     if (AudioSourcePlaying.isPlaying) {
                         // The new source starts only after the 0.5 second fade ends. The faded
                         // source is left at volume 0, which is why volume is reset from

@@ -7,7 +7,7 @@ using UnityEngine;
 
 public class SourceCellHL : MonoBehaviour
 {
-    public ShapesManager shapesManager;
+    public Oracle shapesManager;
     [SerializeField] private GameObject hover;
     void Start()
     {
@@ -16,8 +16,8 @@ public class SourceCellHL : MonoBehaviour
 
     void Update()
     {
-        GameObject sourceCell = shapesManager.GetSourceCell();
-        if (sourceCell == null || shapesManager.GetState() == ShapesManager.STATE.IDLE)
+        GameObject sourceCell = shapesManager.board.swapper.GetSourceCell();
+        if (sourceCell == null || shapesManager.board.swapper.GetState() == GameState.IDLE)
         {
             // The activeSelf checks avoid calling SetActive every frame when nothing has changed.
             if (hover.activeSelf)
@@ -35,7 +35,7 @@ public class SourceCellHL : MonoBehaviour
         
         int row = sourceCell.GetComponent<Shape>().Row;
         int col = sourceCell.GetComponent<Shape>().Column;
-        GameObject bgObj = shapesManager.board.GetBackgroundObject(row, col);
+        GameObject bgObj = shapesManager.board.GetBackground(row, col);
 
         hover.transform.position = bgObj.transform.position;
         hover.transform.localScale = bgObj.transform.localScale;

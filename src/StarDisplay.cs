@@ -67,7 +67,7 @@ public class StarDisplay : MonoBehaviour
     /// Only turns things on: a star already shown as collected is never reverted, and the
     /// completion marker is only ever switched from empty to star.
     /// </summary>
-    public void UpdateStarCount(bool levelCompleted) {
+    public void UpdateStarCount(bool levelCompleted = false) {
         List<(int row, int col)> stars = board.analyzer.GetAllCapturedStars();
 
         int id = -1;

@@ -62,23 +62,23 @@ public class SwapHintManager : MonoBehaviour
 				return;
 			}
 			
-			if (arrow.GetComponent<SequenceHolder>().sequence != null) {
-				arrow.GetComponent<SequenceHolder>().sequence.Kill();
+			if (arrow.GetComponent<SessionSequentiable>().exitSequence != null) {
+				arrow.GetComponent<SessionSequentiable>().exitSequence.Kill();
 			}
 
 			// Also removes any other tweens that target the arrow object.
 			DOTween.Kill(arrow);
 			arrow.SetActive(false);
-			arrow.GetComponent<SequenceHolder>().sequence = null;
+			arrow.GetComponent<SessionSequentiable>().exitSequence = null;
 		}
 	}
 
 
-	public Board board;
+	public SessionBoard board;
 
 	public GameObject SwapHintPrefab;
 
-	public ShapesManager shapesManager;
+	public Oracle shapesManager;
 
 	//mov flags
 	private int _mov_left = 1; //just some kind of flags meaning - nevermind
@@ -132,6 +132,29 @@ public class SwapHintManager : MonoBehaviour
     }
 
     /// <summary>
+    /// Starts the hints for a new level. The arrows of the previous level are dropped first,
+    /// because pooled keys come back as the same GameObjects and Restart adds them again.
+    /// </summary>
+    public void Activate() {
+        Deactivate();
+        Restart();
+    }
+
+    /// <summary>
+    /// Hides and destroys every key's arrows and forgets the keys.
+    /// </summary>
+    public void Deactivate() {
+        foreach (HintArrows ha in keysMap.Values) {
+            ha.SilenceAll();
+            Destroy(ha.left);
+            Destroy(ha.down);
+            Destroy(ha.up);
+            Destroy(ha.right);
+        }
+        keysMap.Clear();
+    }
+
+    /// <summary>
     /// Keys are gathered fresh each frame because swaps move them. Every GameObject found this way
     /// must already be in keysMap.
     /// </summary>
@@ -181,7 +204,7 @@ public class SwapHintManager : MonoBehaviour
             // pass hides its arrows until the swap finishes.
             keysMap[keyGo].alive = true;
 
-            if (shapesManager.IsSwappingShape(keyGo)) {
+            if (shapesManager.board.swapper.IsSwappingShape(keyGo)) {
                 continue;
             }
 
@@ -387,8 +410,8 @@ public class SwapHintManager : MonoBehaviour
 
 			float dur = 1.0f;
 
-			if(arrow.GetComponent<SequenceHolder>().sequence!=null)
-			arrow.GetComponent<SequenceHolder>().sequence.Kill(false);
+			if(arrow.GetComponent<SessionSequentiable>().exitSequence!=null)
+			arrow.GetComponent<SessionSequentiable>().exitSequence.Kill(false);
 
 			DOTween.Kill(arrow);
 
@@ -400,7 +423,7 @@ public class SwapHintManager : MonoBehaviour
             newSequence.SetLoops(-1);
             newSequence.Play();
 
-			arrow.GetComponent<SequenceHolder>().sequence = newSequence;
+			arrow.GetComponent<SessionSequentiable>().exitSequence = newSequence;
 
         }
 	}

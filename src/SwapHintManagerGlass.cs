@@ -61,22 +61,22 @@ public class SwapHintManagerGlass : MonoBehaviour
 				return;
 			}
 
-			if (arrow.GetComponent<SequenceHolder>().sequence != null) {
-				arrow.GetComponent<SequenceHolder>().sequence.Kill();
+			if (arrow.GetComponent<SessionSequentiable>().exitSequence != null) {
+				arrow.GetComponent<SessionSequentiable>().exitSequence.Kill();
 			}
 
 			DOTween.Kill(arrow);
 			arrow.SetActive(false);
-			arrow.GetComponent<SequenceHolder>().sequence = null;
+			arrow.GetComponent<SessionSequentiable>().exitSequence = null;
 		}
 	}
 
 
-	public Board board;
+	public SessionBoard board;
 
 	public GameObject SwapHintPrefab;
 
-	public ShapesManager shapesManager;
+	public Oracle shapesManager;
 
 	//mov flags
 	private int _mov_left = 1; //just some kind of flags meaning - nevermind
@@ -128,6 +128,29 @@ public class SwapHintManagerGlass : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Starts the hints for a new level. The arrows of the previous level are dropped first,
+    /// because pooled eggs come back as the same GameObjects and Restart adds them again.
+    /// </summary>
+    public void Activate() {
+        Deactivate();
+        Restart();
+    }
+
+    /// <summary>
+    /// Hides and destroys every egg's arrows and forgets the eggs.
+    /// </summary>
+    public void Deactivate() {
+        foreach (HintArrows ha in glassMap.Values) {
+            ha.SilenceAll();
+            Destroy(ha.left);
+            Destroy(ha.down);
+            Destroy(ha.up);
+            Destroy(ha.right);
+        }
+        glassMap.Clear();
+    }
+
     void Update()
     {
 
@@ -172,7 +195,7 @@ public class SwapHintManagerGlass : MonoBehaviour
 
             // An egg in the middle of a swap stays alive but gets no fresh arrows, so its shown
             // arrows are hidden until the swap ends.
-            if (shapesManager.IsSwappingShape(glassGo)) {
+            if (shapesManager.board.swapper.IsSwappingShape(glassGo)) {
                 continue;
             }
 
@@ -330,8 +353,8 @@ public class SwapHintManagerGlass : MonoBehaviour
 
 			float dur = 1.0f;
 
-			if(arrow.GetComponent<SequenceHolder>().sequence!=null)
-			arrow.GetComponent<SequenceHolder>().sequence.Kill(false);
+			if(arrow.GetComponent<SessionSequentiable>().exitSequence!=null)
+			arrow.GetComponent<SessionSequentiable>().exitSequence.Kill(false);
 
             // Passing false kills the tweens without completing them, so the fade is not snapped
             // to its end.
@@ -343,7 +366,7 @@ public class SwapHintManagerGlass : MonoBehaviour
             newSequence.SetLoops(-1);
             newSequence.Play();
 
-			arrow.GetComponent<SequenceHolder>().sequence = newSequence;
+			arrow.GetComponent<SessionSequentiable>().exitSequence = newSequence;
 		}
 	}
 

@@ -132,21 +132,21 @@ public class SysDialogues : MonoBehaviour
     }
 
     /// <summary>
-    /// ActivePlayer.typewritersound is the flag TypewriterText reads before playing its typing
+    /// PlayerProfile.typewritersound is the flag TypewriterText reads before playing its typing
     /// sound; any value above zero counts as on.
     /// </summary>
     public void ActivateSounds()
     {
         ButtonAudioOff.SetActive(false);
         ButtonAudioOn.SetActive(true);
-        ActivePlayer.typewritersound = 1;
+        SessionPlayerProfile.PlayerProfile.typewritersound = 1;
     }
 
     public void DeactivateSounds()
     {
         ButtonAudioOff.SetActive(true);
         ButtonAudioOn.SetActive(false);
-        ActivePlayer.typewritersound = 0;
+        SessionPlayerProfile.PlayerProfile.typewritersound = 0;
     }
 
     /// <summary>
@@ -155,7 +155,7 @@ public class SysDialogues : MonoBehaviour
     /// </summary>
     private void UpdateActivateSoundsbuttons()
     {
-        ButtonAudioOff.SetActive(ActivePlayer.typewritersound == 0);
-        ButtonAudioOn.SetActive(ActivePlayer.typewritersound > 0);
+        ButtonAudioOff.SetActive(SessionPlayerProfile.PlayerProfile.typewritersound == 0);
+        ButtonAudioOn.SetActive(SessionPlayerProfile.PlayerProfile.typewritersound > 0);
     }
 }

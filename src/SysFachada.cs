@@ -44,18 +44,18 @@ public class SysFachada : MonoBehaviour
     /// </summary>
     public void StartJourney()
     {
-        if (PlayerList.Players.Count > 0)
+        if (SessionPlayerProfile.all.Count > 0)
         {
-            if (PlayerList.LoadActiveUser() == false)
+            if (SessionPlayerProfile.SetActivePlayer(SessionPlayerProfile.GetActivePlayer()) == false)
             {
-                PlayerList.LoadAnyUser();
-                PlayerList.SetActiveUser(ActivePlayer.name);
+                SessionPlayerProfile.LoadAnyPlayer();
+                SessionPlayerProfile.SetActivePlayer(SessionPlayerProfile.active.id);
             }
-            SceneManager.GotoScene(ActivePlayer.CurrentScene);
+            SceneManager.GotoScene(SessionPlayerProfile.active.scene);
         }
         else
         {
-            GameObject.Find("PlayersManager").GetComponent<PlayersManager>().CreateNewPlayer();
+            GameObject.Find("PlayersManager").GetComponent<SessionPlayersManager>().CreateNewPlayer();
         }
             
     }

@@ -475,10 +475,10 @@ public class Tutorial : MonoBehaviour
                 if (shape < HL_OFFSET)
                 {
                     var shapeType = (ShapeType)shape;
-                    // SmellyFish takes the shape at index 3 when the layout's boss is Kraken, and
-                    // otherwise the first one found.
+                    // SmellyFish takes the shape at index 3 when the layout's boss is Kraken (the
+                    // first boss, TYPE_1, met on level 10), and otherwise the first one found.
                     if (shapeType == ShapeType.SmellyFish) {
-                        if (board.layout.boss == BossType.Kraken)
+                        if (board.layout.boss == SessionBoss.Type.TYPE_1)
                             target = Highlight(shapeType, ShapeSearchType.WITH_INDEX, null, 3);
                         else
                             target = Highlight(shapeType, ShapeSearchType.FIRST_FOUND);

@@ -15,7 +15,7 @@ public class TutorialManager : MonoBehaviour
     private const int ShadowDestroyerFailedTutorialIndex = 14; //if you change tutorials order, please consider to change this value
     private const int ChargableRightClickTutorialIndex = 13; //if you change tutorials order, please consider to change this value
     private const int ChargeInsufficientTutorialIndex = 17; //if you change tutorials order, please consider to change this value
-    private Chargable LastCharged;
+    private NeoCharger LastCharged;
 
     void Awake()
     {
@@ -76,7 +76,7 @@ public class TutorialManager : MonoBehaviour
     /// The insufficient-charge tip is closed before the gate check, so it still closes after the
     /// right-click tip has been retired.
     /// </summary>
-    public void NotifyChargeableCharged(Chargable chargable)
+    public void NotifyChargeableCharged(NeoCharger chargable)
     {
         //If Charge performed, close this tutorial
         if (Tutorials[ChargeInsufficientTutorialIndex].IsActivated())
@@ -102,7 +102,7 @@ public class TutorialManager : MonoBehaviour
         ShowBotLeft(ChargableRightClickTutorialIndex, chargable.gameObject.transform.position.x - 0.2f, chargable.gameObject.transform.position.y + 0.15f);
     }
 
-    public void HideChargeableCharged(Chargable chargable)
+    public void HideChargeableCharged(NeoCharger chargable)
     {
         // Only the object the tip currently points at may close it.
         if (chargable != LastCharged)
@@ -139,7 +139,7 @@ public class TutorialManager : MonoBehaviour
         HideDelayed(ShadowDestroyerFailedTutorialIndex, 14);
     }
 
-    public void NotifyChargeInsufficient(Chargable chargable)
+    public void NotifyChargeInsufficient(NeoCharger chargable)
     {
         //If the player right-clicked anything, close the shadow destroyer failed tutorial.
         if (Tutorials[ShadowDestroyerFailedTutorialIndex].IsActivated())

@@ -109,7 +109,7 @@ public class TypewriterText : MonoBehaviour
         }
         else
         {
-            textpro.text = string.Format(text, ActivePlayer.name);
+            textpro.text = string.Format(text, SessionPlayerProfile.active.id);
         }
 
         // Stopping the old reveal keeps two coroutines from fighting over maxVisibleCharacters and
@@ -139,7 +139,7 @@ public class TypewriterText : MonoBehaviour
 
     private void PlaySound(string name)
     {
-        if (ActivePlayer.typewritersound > 0
+        if (SessionPlayerProfile.PlayerProfile.typewritersound > 0
             && soundManager != null)
         {
             soundManager.PlaySound(name);

@@ -1,0 +1,9 @@
+/*
+ * Implemented by components of pooled objects that want to hear from their SuperPool: each
+ * hand-out (created is true only for a fresh instance) and each return, while still active.
+ */
+public interface ISuperPoolNotifier
+{
+    void OnCreatedOrDequeuedFromPool(bool created);
+    void OnEnqueuedToPool();
+}
