@@ -4,10 +4,8 @@
  * the misc entries, plus the named game sounds below. They play at the active player's sound
  * volume, and a sound that is not assigned stays silent. PlaySoundMisc does not restart a sound
  * that is still playing; PlaySoundMiscAllowOverlap lets copies overlap. The static music methods
- * find the music AudioSource by name in the scene, fade out the playing one before starting
- * another, and never restart the track already playing.
+ * are SoundManager's.
  */
-using DG.Tweening;
 using UnityEngine;
 
 public class SessionsAudioManager : MonoBehaviour
@@ -87,7 +85,6 @@ public class SessionsAudioManager : MonoBehaviour
     public AudioSource bossWasHit;
     public AudioSource playerWasHit;
 
-    private static float MusicVolume => SessionPlayerProfile.active != null ? SessionPlayerProfile.active.globalConfig.MusicVolume : SessionPlayerProfile.DEFAULT_MUSIC_VOLUME;
     private static float SoundVolume => SessionPlayerProfile.active != null ? SessionPlayerProfile.active.globalConfig.SoundVolume : SessionPlayerProfile.DEFAULT_SOUND_VOLUME;
 
     /// <summary>
@@ -165,52 +162,16 @@ public class SessionsAudioManager : MonoBehaviour
 
     public static void PlayNewMusic(AudioSource AudioSourceNew)
     {
-        PlayNewMusic(AudioSourceNew.name);
+        SoundManager.PlayNewMusic(AudioSourceNew);
     }
 
-    /// <summary>
-    /// If no source has the requested name, any playing music stops. If nothing is playing, the
-    /// new source starts at once; a different track starts after the playing one has faded out
-    /// for 0.5 s; the same track (compared by clip name) goes on undisturbed.
-    /// </summary>
     public static void PlayNewMusic(string AudioSourceName)
     {
-        AudioSource AudioSourceNew = null;
-        AudioSource AudioSourcePlaying = null;
-        foreach (var s in Object.FindObjectsOfType<AudioSource>())
-        {
-            if (s.isPlaying) AudioSourcePlaying = s;
-            if (s.name.Equals(AudioSourceName)) AudioSourceNew = s;
-        }
-        if (AudioSourceNew == null)
-        {
-            Debug.Log("Audio Source not found: " + AudioSourceName);
-            if (AudioSourcePlaying != null) AudioSourcePlaying.Stop();
-        }
-        else if (AudioSourcePlaying == null)
-        {
-            AudioSourceNew.volume = MusicVolume;
-            AudioSourceNew.Play();
-        }
-        else if (!AudioSourcePlaying.clip.name.Equals(AudioSourceNew.clip.name))
-        {
-            // The faded source is left at volume 0, so the volume is set again before each Play.
-            AudioSourceNew.volume = MusicVolume;
-            AudioSourcePlaying.DOFade(0f, 0.5f).OnComplete(() => {
-                AudioSourcePlaying.Stop();
-                AudioSourceNew.Play();
-            });
-        }
+        SoundManager.PlayNewMusic(AudioSourceName);
     }
 
-    /// <summary>
-    /// Changes every AudioSource in the scene; effects get the sound volume back when they play.
-    /// </summary>
     public static void SetMusicVolume(float volume)
     {
-        foreach (var s in Object.FindObjectsOfType<AudioSource>())
-        {
-            s.volume = volume;
-        }
+        SoundManager.SetMusicVolume(volume);
     }
 }
