@@ -21,7 +21,7 @@ public class DragHandlerFaller : MonoBehaviour, IPointerDownHandler, IPointerUpH
         // A fall still running is finished first, so the floor is where it lands.
         transform.DOKill(true);
         dragging = true;
-        grabOffset = transform.position - Input.mousePosition;
+        grabOffset = transform.position - Camera.main.ScreenToWorldPoint(Input.mousePosition);
         floorY = transform.localPosition.y;
     }
 
@@ -35,7 +35,8 @@ public class DragHandlerFaller : MonoBehaviour, IPointerDownHandler, IPointerUpH
     {
         if (dragging)
         {
-            transform.position = new Vector3(Input.mousePosition.x + grabOffset.x, Input.mousePosition.y + grabOffset.y, transform.position.z);
+            Vector3 pointer = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+            transform.position = new Vector3(pointer.x + grabOffset.x, pointer.y + grabOffset.y, transform.position.z);
         }
     }
 }

@@ -14,7 +14,7 @@ public class DragHandlerHorizontal : MonoBehaviour, IPointerDownHandler, IPointe
     public void OnPointerDown(PointerEventData eventData)
     {
         dragging = true;
-        grabOffsetX = transform.position.x - Input.mousePosition.x;
+        grabOffsetX = transform.position.x - Camera.main.ScreenToWorldPoint(Input.mousePosition).x;
     }
 
     public void OnPointerUp(PointerEventData eventData)
@@ -26,7 +26,7 @@ public class DragHandlerHorizontal : MonoBehaviour, IPointerDownHandler, IPointe
     {
         if (dragging)
         {
-            transform.position = new Vector3(Input.mousePosition.x + grabOffsetX, transform.position.y, transform.position.z);
+            transform.position = new Vector3(Camera.main.ScreenToWorldPoint(Input.mousePosition).x + grabOffsetX, transform.position.y, transform.position.z);
         }
     }
 }

@@ -29,6 +29,7 @@ public class DraggablePiece : MonoBehaviour
 
     private void FollowPointer()
     {
-        transform.position = new Vector3(Input.mousePosition.x, Input.mousePosition.y, transform.position.z);
+        Vector3 pointer = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+        transform.position = new Vector3(pointer.x, pointer.y, transform.position.z);
     }
 }

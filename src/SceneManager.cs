@@ -13,6 +13,7 @@ using UnityEngine;
 public static class SceneManager {
     private static readonly List<Scene> UnsavableScenes = new List<Scene> {
         Scene.Boot,
+        Scene.Splashes,
         Scene.CalreVikLogo,
         Scene.MainMenu,
         Scene.M3,

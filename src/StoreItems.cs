@@ -496,7 +496,7 @@ public class StoreItems : MonoBehaviour
     public void ShowStatusMessage(float x, float y, string message)  // --------------- ShowStatusMessage
     {
         HideStatusMessage();
-        statusMessage.GetComponentInChildren<TMP_Text>().text = message;
+        statusMessage.GetComponentInChildren<TMP_Text>(true).text = message;
         float t = 3;
         // The message starts one unit below its target and, after a 1-second delay, appears and
         // rises to it over 3 seconds.

@@ -548,7 +548,7 @@ public class StoryController : MonoBehaviour
         
         // Out-of-range requests are clamped and not saved, so -3 opens group 0 and 20 opens group
         // 16. Only the other branch writes lastStorySeen to the profile.
-        if (RequestedSceneGroup < 0 || RequestedSceneGroup > sceneGroups.Count)
+        if (RequestedSceneGroup < 0 || RequestedSceneGroup >= sceneGroups.Count)
         {
             Activate(Mathf.Clamp(RequestedSceneGroup, 0, sceneGroups.Count - 1));
         }

@@ -14,7 +14,7 @@ public static class GameContent
     {
         if (_ready) return;
         _ready = true;
-        string dir = AppContext.BaseDirectory;
+        string dir = Environment.GetEnvironmentVariable("GAME_ROOT") ?? AppContext.BaseDirectory;
         while (!File.Exists(Path.Combine(dir, "Assets", "Text", "misc.json"))) dir = Path.GetDirectoryName(dir);
         Directory.SetCurrentDirectory(dir);
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));

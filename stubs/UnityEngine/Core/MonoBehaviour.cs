@@ -9,7 +9,7 @@ namespace UnityEngine
 {
     public class MonoBehaviour : Behaviour
     {
-        internal bool _awoken, _started;
+        internal bool _awoken, _started, _live;
         internal readonly List<Coroutine> _coroutines = new List<Coroutine>();
         internal readonly List<EngineLoop.Invocation> _invokes = new List<EngineLoop.Invocation>();
 
@@ -24,14 +24,14 @@ namespace UnityEngine
                 Messages.Call(this, "Awake");
                 if (_destroyed || !_gameObject.activeInHierarchy) return;
             }
-            if (_enabled) { Messages.Call(this, "OnEnable"); EngineLoop.Register(this); }
+            if (_enabled && !_live) { _live = true; Messages.Call(this, "OnEnable"); EngineLoop.Register(this); }
         }
         internal void Deactivated()
         {
-            if (_enabled && _awoken) Messages.Call(this, "OnDisable");
+            if (_live) { _live = false; Messages.Call(this, "OnDisable"); }
             StopAllCoroutines();
         }
-        internal void DisabledMessage() { if (_awoken) Messages.Call(this, "OnDisable"); }
+        internal void DisabledMessage() { if (_live) { _live = false; Messages.Call(this, "OnDisable"); } }
         internal void DestroyedMessage()
         {
             if (_awoken) Messages.Call(this, "OnDestroy");

@@ -14,7 +14,13 @@ namespace UnityEngine
         readonly int _id = ++_nextId;
         internal bool _destroyed;
 
-        public string name { get; set; }
+        string _name;
+        // A component's name is its GameObject's, as in Unity.
+        public string name
+        {
+            get => this is Component c && c._gameObject != null ? c._gameObject.name : _name;
+            set { if (this is Component c && c._gameObject != null) c._gameObject.name = value; else _name = value; }
+        }
         public HideFlags hideFlags { get; set; }
         public int GetInstanceID() => _id;
         public override string ToString() => (name ?? "") + " (" + GetType().Name + ")";
