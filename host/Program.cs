@@ -1,7 +1,7 @@
 /*
  * The start: does what Unity does for this game and no more. It lists the scenes in build order, builds
  * the Boot scene's one object as the scene holds it (the Boot component with its AudioListener, the
- * global music AudioSources, JsonTranslationSource and LocalizationService), wakes it, runs the
+ * global music AudioSources with blank clips, JsonTranslationSource and LocalizationService), wakes it, runs the
  * stand-in's frame loop and prints the log as it goes. It stops when the game quits, or after the number
  * of frames given on the command line (600 by default). The exit code is 1 when the game threw.
  */
@@ -35,7 +35,14 @@ public static class Program
         bootObject.SetActive(false);
         var boot = bootObject.AddComponent<Boot>();
         boot.GlobalAudioListener = new GameObject("Main Camera").AddComponent<AudioListener>();
-        boot.globalAudio = Array.ConvertAll(Music, name => new GameObject(name).AddComponent<AudioSource>());
+        boot.globalAudio = Array.ConvertAll(Music, name =>
+        {
+            // The music itself is missing art: each source gets a blank looping clip of its own name.
+            var source = new GameObject(name).AddComponent<AudioSource>();
+            source.clip = AudioClip.Create(name, 44100, 1, 44100, false);
+            source.loop = true;
+            return source;
+        });
         boot.GlobalTranslationSource = new GameObject("TranslationSource").AddComponent<JsonTranslationSource>();
         boot.GlobalLocalizationService = new GameObject("LocalizationService").AddComponent<LocalizationService>();
         bootObject.SetActive(true);

@@ -536,7 +536,7 @@ public class BoardAnalyzer : MonoBehaviour
             // falling items or m views
             if ( matchedCandyCount >= Constants.MinimumMatchesForBonus &&
                  !powerUpCandies.Contains ( ( c.GetComponent < Shape > ().Row , c.GetComponent < Shape > ().Column ) ) &&
-                 oracle.options.options.generatePowerUps )
+                 ( oracle.options.options.generatePowerUps || IsInBattle () ) )
             {
                 int row = c.GetComponent < Shape > ().Row;
                 int col = c.GetComponent < Shape > ().Column;

@@ -53,7 +53,7 @@ public class SessionWindowDefeat : MonoBehaviour
                 RetryPanelNormal.SetActive(true);
                 break;
             case 1: // extra moves
-                ButtonAdvancedRetryEntry[] bUsMoves = RetryPanelMoves.GetComponentsInChildren<ButtonAdvancedRetryEntry>();
+                ButtonAdvancedRetryEntry[] bUsMoves = RetryPanelMoves.GetComponentsInChildren<ButtonAdvancedRetryEntry>(true);
                 for (int i = 0; i < bUsMoves.Length; i++) {
                     Button b = bUsMoves[i].GetComponent<Button>();
                     // Button i maps to tier i + 1. With 700 coins only the first button (500) is
@@ -64,7 +64,7 @@ public class SessionWindowDefeat : MonoBehaviour
                 RetryPanelMoves.SetActive(true);
                 break;
             case 2: // extra time
-                ButtonAdvancedRetryEntry[] bUsTime = RetryPanelTime.GetComponentsInChildren<ButtonAdvancedRetryEntry>();
+                ButtonAdvancedRetryEntry[] bUsTime = RetryPanelTime.GetComponentsInChildren<ButtonAdvancedRetryEntry>(true);
                 for (int i = 0; i < bUsTime.Length; i++) {
                     Button b = bUsTime[i].GetComponent<Button>();
                     b.interactable = coins >= GetExtraTimeCost(i + 1);
@@ -80,13 +80,13 @@ public class SessionWindowDefeat : MonoBehaviour
     /// </summary>
     public void InitPanels() {
         int index = 1;
-        ButtonAdvancedRetryEntry[] bUsMoves = RetryPanelMoves.GetComponentsInChildren<ButtonAdvancedRetryEntry>();
+        ButtonAdvancedRetryEntry[] bUsMoves = RetryPanelMoves.GetComponentsInChildren<ButtonAdvancedRetryEntry>(true);
         foreach (ButtonAdvancedRetryEntry b in bUsMoves) {
             b.textCost.text = GetExtraMovesCost(index).ToString();
             index++;
         }
         index = 1;
-        ButtonAdvancedRetryEntry[] bUsTime = RetryPanelTime.GetComponentsInChildren<ButtonAdvancedRetryEntry>();
+        ButtonAdvancedRetryEntry[] bUsTime = RetryPanelTime.GetComponentsInChildren<ButtonAdvancedRetryEntry>(true);
         foreach (ButtonAdvancedRetryEntry b in bUsTime) {
             b.textCost.text = GetExtraTimeCost(index).ToString();
             index++;

@@ -255,11 +255,18 @@ public static class MinigameScene
         s.scroll = UI<ScrollRect>("Scroll");
         s.buttonNextItem = Obj("Next");
         s.buttonPreviousItem = Obj("Previous");
-        s.purchaseSound = Obj("Purchase").AddComponent<AudioSource>();
-        s.allPurchasedSound = Obj("AllPurchasedSound").AddComponent<AudioSource>();
+        s.purchaseSound = Sound("Purchase");
+        s.allPurchasedSound = Sound("AllPurchasedSound");
         s.gameObject.SetActive(true);
         EngineLoop.Step();
         return s;
+    }
+
+    static AudioSource Sound(string name)
+    {
+        var source = Obj(name).AddComponent<AudioSource>();
+        source.clip = AudioClip.Create(name, 44100, 1, 44100, false);
+        return source;
     }
 
     public static StoreButton BuyButtonOf(StoreItems s, StoreItems.Item item)

@@ -34,7 +34,8 @@ namespace UnityEngine
         {
             if (!_playing) return false;
             AudioClip c = clip;
-            if (loop || c == null || c.length <= 0f) return true;
+            if (c == null) return false;
+            if (loop || c.length <= 0f) return true;
             return Now - _startedAt < c.length;
         }
 
