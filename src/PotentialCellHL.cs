@@ -62,7 +62,7 @@ public class PotentialCellHL : MonoBehaviour
 
     public void ActivateOnCell(int row, int col)
     {
-        var bg = board.GetBackground(row, col);
+        var bg = board.IsCellInRange(row, col) ? board.GetBackground(row, col) : null;
         if (bg == null)
         {
             return;
