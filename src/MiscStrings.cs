@@ -50,9 +50,8 @@ public static class MiscStrings
 
         foreach (string key in json.Keys)
         {
-            // Dictionary.Add throws on a key already present, so loading a second time fails at
-            // the first repeated key.
-            table.Add(key, (string)json[key]);
+            // A second load, as when Boot runs again, replaces the texts already present.
+            table[key] = (string)json[key];
         }
     }
 

@@ -378,6 +378,7 @@ public class PopupText : MonoBehaviour
             LoadMessageForCorrectAnswer(msg);
             PlaySound("CorrectAnswer");
             SessionPlayerProfile.active.score += 1000;
+            SessionPlayerProfile.WriteActivePlayer();
             HideAnswerPicker();
             HideLootBox();
             yield return new WaitForSeconds(1.0f);

@@ -97,9 +97,11 @@ public static class SceneManager {
     }
     
     public static void LoadScene(int scene) {
+        SceneLoader.Load(System.IO.Path.GetFileNameWithoutExtension(UnityEngine.SceneManagement.SceneUtility.GetScenePathByBuildIndex(scene)));
     }
     
     public static void GotoToMainMenuFromStart() {
+        state = Scene.MainMenu;
         UnityEngine.SceneManagement.SceneManager.UnloadSceneAsync("Start");
     }
 }

@@ -2,7 +2,7 @@
  * Plays short sound effects by clip name and switches background music between AudioSources
  * already in the scene. ReloadSounds copies the inspector's clips array into a name-keyed table.
  * PlaySound and PlaySoundDelayed look names up in that table and play through Eazy Sound Manager
- * at the player's sound volume, so ReloadSounds must run before any lookup can succeed. The static
+ * at the player's sound volume; Awake fills the table. The static
  * music methods search every AudioSource in the scene instead and fade out the playing one before
  * starting another.
  */
@@ -16,12 +16,10 @@ public class SoundManager : MonoBehaviour {
 
     public AudioClip[] clips;
 
-    /// <summary>
-    /// Stays empty until ReloadSounds runs, because Awake leaves it untouched.
-    /// </summary>
     private readonly Dictionary<string, AudioClip> soundTable = new Dictionary<string, AudioClip>();
 
     private void Awake() {
+        ReloadSounds();
     }
 
     public void ReloadSounds() {

@@ -39,8 +39,8 @@ public class SysFachada : MonoBehaviour
 
     /// <summary>
     /// With saved players, loads the active user, or falls back to any user and marks it active,
-    /// then jumps to that player's current scene; with no players, asks PlayersManager to create
-    /// one.
+    /// then has PlayersManager resume that player's saved scene; with no players, asks
+    /// PlayersManager to create one.
     /// </summary>
     public void StartJourney()
     {
@@ -51,7 +51,7 @@ public class SysFachada : MonoBehaviour
                 SessionPlayerProfile.LoadAnyPlayer();
                 SessionPlayerProfile.SetActivePlayer(SessionPlayerProfile.active.id);
             }
-            SceneManager.GotoScene(SessionPlayerProfile.active.scene);
+            GameObject.Find("PlayersManager").GetComponent<SessionPlayersManager>().PlayAsActiveUser();
         }
         else
         {
@@ -68,6 +68,7 @@ public class SysFachada : MonoBehaviour
 
     public void StartPrologue()
     {
+        SysDialogues.Activate("prologue");
     }
 
     public void StartEnding2()

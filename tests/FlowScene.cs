@@ -23,6 +23,7 @@ public static class FlowScene
         SessionPlayerProfile.active = null;
         SessionPlayerProfile.master = null;
         SceneManager.state = Scene.Boot;
+        Program.Install();
     }
 
     /// <summary>Saves profiles and the master as a previous run left them, then loads them as Boot does.</summary>
@@ -93,6 +94,22 @@ public static class FlowScene
         return init;
     }
 
+    /// <summary>Builds the Start scene when it loads: the logo's fade, its image and text, and its initialiser.</summary>
+    public static Func<Image> LogoOnLoad(params UnityAction[] initialise)
+    {
+        Image image = null;
+        When("Start", () =>
+        {
+            var r = Root("Logo");
+            var fade = r.AddComponent<StartFade>();
+            Set(fade, "image", image = Add<Image>(r, "Image"));
+            Set(fade, "text", Add<TextMeshProUGUI>(r, "Text"));
+            Initializer(r, initialise);
+            r.SetActive(true);
+        });
+        return () => image;
+    }
+
     /// <summary>The MainMenu scene: menu facade, music, player panels and the replay selector.</summary>
     public class Menu
     {
@@ -105,7 +122,7 @@ public static class FlowScene
         public ReplayM3Manager Replay;
         public TMP_Text Welcome, DuplicatedText, DeletionText;
         public TMP_InputField Name;
-        public Button Play, Delete, ChangePlayer, OK;
+        public Button Play, Delete, ChangePlayer, OK, FrontHouse, Prologue, Journey, Back;
 
         /// <summary>Builds the menu when MainMenu loads; the returned holder is filled then.</summary>
         public static Menu OnLoad()
@@ -170,8 +187,25 @@ public static class FlowScene
             Fachada.Blood = Child(Root, "Blood", false);
             Fachada.HeavyObjects = Heavy;
             Fachada.replayM3Manager = Replay;
+            FrontHouse = DialogueButton("FrontHouse", Fachada.StartFrontHouse);
+            Prologue = DialogueButton("Prologue", Fachada.StartPrologue);
+            Journey = Add<Button>(CanvasUI, "Journey");
+            Journey.onClick.AddListener(Fachada.StartJourney);
+            Back = Add<Button>(CanvasUI, "Back");
+            Back.onClick.AddListener(Back.gameObject.AddComponent<BackButton>().OnClick);
             Initializer(Root, Players.Hajimete, Change.Hajimete);
             Root.SetActive(true);
+        }
+
+        /// <summary>A dialogue button: it asks for its room, then its SceneButton loads the SysDialogues scene.</summary>
+        Button DialogueButton(string name, UnityAction start)
+        {
+            var b = Add<Button>(CanvasUI, name);
+            b.onClick.AddListener(start);
+            var scene = b.gameObject.AddComponent<SceneButton>();
+            Set(scene, "_sceneIndex", USM.BuildScenes.IndexOf("SysDialogues"));
+            b.onClick.AddListener(scene.OnClick);
+            return b;
         }
 
         public GameObject Entry(string id)
@@ -207,6 +241,7 @@ public static class FlowScene
         void Build()
         {
             var root = FlowScene.Root("SysDialogues");
+            Add<SoundManager>(root, "Sounds").clips = new AudioClip[0];
             Sys = root.AddComponent<SysDialogues>();
             Sys.ASStandard = Music = FlowScene.Music(root, "Dialogue Music", "dialogue-theme");
             Sys.ButtonAudioOn = Child(root, "AudioOn");

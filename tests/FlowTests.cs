@@ -79,17 +79,8 @@ public class FlowTests
     {
         Fresh();
         var menu = Menu.OnLoad();
-        Image image = null;
         bool startInitialised = false;
-        When("Start", () =>
-        {
-            var r = Root("Logo");
-            var fade = r.AddComponent<StartFade>();
-            Set(fade, "image", image = Add<Image>(r, "Image"));
-            Set(fade, "text", Add<TextMeshProUGUI>(r, "Text"));
-            Initializer(r, () => startInitialised = true);
-            r.SetActive(true);
-        });
+        var image = LogoOnLoad(() => startInitialised = true);
         SceneManager.GotoNextScene();
         EngineLoop.Step();
         Assert.Equal(Scene.CalreVikLogo, SceneManager.state);
@@ -97,12 +88,33 @@ public class FlowTests
         Assert.False(menu.ChangePlayer.gameObject.activeSelf);
         Assert.False(menu.Heavy[0].activeSelf);
         Seconds(1.5f);
-        Assert.Equal(1f, image.color.a, 3);
+        Assert.Equal(1f, image().color.a, 3);
         Seconds(1.3f);
         Assert.True(Loaded("Start"));
         Seconds(0.3f);
         Assert.False(Loaded("Start"));
         Assert.True(Loaded("MainMenu"));
+        Assert.Equal(Scene.MainMenu, SceneManager.state);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // The back button loads build index 0, Boot: Boot runs again in the same process and the game goes on
+    // through the logo to the main menu.
+    [Fact]
+    public void BackButtonStartsTheGameAgainThroughBootToTheMenu()
+    {
+        Fresh();
+        Saved("ANNA", Player("ANNA", Scene.M3));
+        var m = LoadMenu();
+        LogoOnLoad();
+        EventSystem.Click(m.Back.gameObject);
+        EngineLoop.Step();
+        Assert.Contains(Debug.Lines, l => l.Contains("Boot completed"));
+        Assert.Equal(Scene.CalreVikLogo, SceneManager.state);
+        Seconds(3.5f);
+        Assert.Equal(Scene.MainMenu, SceneManager.state);
+        Assert.True(Loaded("MainMenu") && !Loaded("Start"));
+        Assert.Equal("Welcome back, ANNA!", m.Welcome.text);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -368,17 +380,22 @@ public class FlowTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // Job 12: the old journey button resumes the active player's scene, or opens the create window.
+    // Job 12: the old journey button resumes the active player as Play does: a player who never played starts
+    // the story, a saved scene gets its saved level; with no players it opens the create window.
     [Fact]
-    public void JourneyResumesTheActivePlayersScene()
+    public void JourneyResumesTheActivePlayersSceneWithItsLevel()
     {
         Fresh();
-        Saved("ANNA", Player("ANNA", Scene.M3));
+        Saved("ANNA", Player("ANNA", Scene.Half, 6), Player("BOB"));
         var m = LoadMenu();
-        m.Fachada.StartJourney();
-        Assert.Equal(Scene.M3, SceneManager.state);
-        EngineLoop.Step();
-        Assert.True(Loaded("Session"));
+        EventSystem.Click(m.Journey.gameObject);
+        Assert.Equal((Scene.Half, 6), (SceneManager.state, HalfLoader.RequestedLevel));
+        SessionPlayerProfile.SetActivePlayer("BOB");
+        m = LoadMenu();
+        StoryController.RequestedSceneGroup = 5;
+        EventSystem.Click(m.Journey.gameObject);
+        Assert.Equal(Scene.Story, SceneManager.state);
+        Assert.Equal(0, StoryController.RequestedSceneGroup);
     }
 
     [Fact]
@@ -387,32 +404,48 @@ public class FlowTests
         Fresh();
         SessionPlayerProfile.Hajimete();
         var m = LoadMenu();
-        m.Fachada.StartJourney();
+        EventSystem.Click(m.Journey.gameObject);
         Assert.True(m.PlayersCreate.activeSelf);
     }
 
-    // Job 13: a dialogue asked for before its scene has loaded starts once it loads, and its end moves on.
+    // Job 13: a dialogue button asks for its room and loads the dialogue scene, where the room starts; a correct
+    // answer's reward is saved, and the end returns to the main menu, which reloads the player with it.
     [Fact]
-    public void FrontHouseDialogueWaitsForItsSceneThenPlaysAndMovesOn()
+    public void FrontHouseButtonPlaysTheDialogueAndItsRewardOutlastsTheReturnToTheMenu()
     {
         Fresh();
         Saved("ANNA", Player("ANNA"));
         var m = LoadMenu();
         var d = Dialogue.OnLoad();
-        m.Fachada.StartFrontHouse();
-        USM.LoadSceneAsync("SysDialogues", UnityEngine.SceneManagement.LoadSceneMode.Additive);
+        EventSystem.Click(m.FrontHouse.gameObject);
         EngineLoop.Step();
         Assert.True(d.Popup.gameObject.activeSelf);
         Assert.Equal("Madison", d.Title.text);
         Assert.Equal("Here we are, in front of the house.", d.Line.text);
         Seconds(0.6f);
-        Assert.True(d.Music.isPlaying && !m.Music.isPlaying);
-        for (int i = 0; i < 5; i++) d.Popup.ShowNextMessage();
+        Assert.True(d.Music.isPlaying);
+        d.Popup.Skip();
+        d.Popup.ClickedAnswer(2);
+        Seconds(1.2f);
+        d.Popup.Skip();
         Assert.False(d.Popup.gameObject.activeSelf);
         EngineLoop.Step();
         Assert.False(Loaded("SysDialogues"));
         Assert.True(Loaded("MainMenu"));
+        Assert.Equal((1100, 1000), (SessionPlayerProfile.active.battle_energy, SessionPlayerProfile.active.score));
         Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void PrologueButtonOpensThePrologueRoom()
+    {
+        Fresh();
+        Saved("ANNA", Player("ANNA"));
+        var m = LoadMenu();
+        var d = Dialogue.OnLoad();
+        EventSystem.Click(m.Prologue.gameObject);
+        EngineLoop.Step();
+        Assert.Equal("So this is the village everyone talks about.", d.Line.text);
     }
 
     [Fact]
@@ -511,7 +544,7 @@ public class FlowTests
         Assert.DoesNotContain(Debug.Lines, l => l.Contains("Current language"));
     }
 
-    // Job 59: sounds load with the scene's typewriter and play by name, now or later; UI buttons use them.
+    // Job 59: sounds load as the scene wakes and play by name, now or later; UI buttons use them.
     [Fact]
     public void SoundsPlayByNameOnceLoaded()
     {
@@ -519,7 +552,6 @@ public class FlowTests
         var r = Root("Menu");
         var sounds = r.AddComponent<SoundManager>();
         sounds.clips = new[] { AudioClip.Create("PointerEnter", 100, 1, 1000, false), AudioClip.Create("PointerDown", 100, 1, 1000, false) };
-        Add<TextMeshProUGUI>(r, "Dialogue").gameObject.AddComponent<TypewriterText>();
         var button = Add<Button>(r, "Button");
         button.gameObject.AddComponent<UIButtonSoundEvent>();
         r.SetActive(true);

@@ -82,19 +82,6 @@ public static class StoryScene
         return init;
     }
 
-    /// <summary>The main menu's facade, with the logo and canvas that its Start touches.</summary>
-    public static SysFachada BuildMenu()
-    {
-        var root = Root("SysFachada");
-        var menu = root.AddComponent<SysFachada>();
-        menu.Logo = Child(root, "Logo", true, typeof(SpriteRenderer));
-        menu.Blood = Child(root, "Blood");
-        menu.HeavyObjects = new GameObject[0];
-        new GameObject("CanvasUI");
-        root.SetActive(true);
-        return menu;
-    }
-
     /// <summary>The SysDialogues scene's root: its dialogue popup with portraits, typewriter, answer picker, loot box and buttons.</summary>
     public static DialogueRig BuildDialogues()
     {
@@ -175,9 +162,11 @@ public static class StoryScene
     {
         var root = Root("ModeSelect");
         var selector = root.AddComponent<TutorialSelector>();
-        selector.buttonShowTutorial = Child(root, "ShowTutorial");
-        selector.buttonPlayDirect = Child(root, "PlayDirect");
-        Child(root, "GlobalClickSound1", true, typeof(AudioSource));
+        selector.buttonShowTutorial = Child(root, "ShowTutorial", true, typeof(Button));
+        selector.buttonShowTutorial.GetComponent<Button>().onClick.AddListener(selector.ShowTutorial);
+        selector.buttonPlayDirect = Child(root, "PlayDirect", true, typeof(Button));
+        selector.buttonPlayDirect.GetComponent<Button>().onClick.AddListener(selector.PlayDirect);
+        Music(root, "GlobalClickSound1");
         Music(root, "opening");
         var lesson = Child(root, "Lesson1").AddComponent<TutorialSelectButton>();
         lesson.completed = Child(lesson.gameObject, "Completed", false, typeof(Image)).GetComponent<Image>();

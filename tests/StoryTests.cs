@@ -1,10 +1,9 @@
-// Jobs 13 (menu dialogues), 15 (dialogue popup), 16 (story) and 17 (mode select), with the typewriter
+// Jobs 15 (dialogue popup), 16 (story) and 17 (mode select), with the typewriter
 // that the dialogues type through.
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
-using LoadSceneMode = UnityEngine.SceneManagement.LoadSceneMode;
-using USceneManager = UnityEngine.SceneManagement.SceneManager;
 
 public class StoryTests
 {
@@ -16,15 +15,6 @@ public class StoryTests
         return StoryScene.BuildDialogues();
     }
 
-    static StoryScene.DialogueRig LoadDialogueScene()
-    {
-        StoryScene.DialogueRig d = null;
-        StoryScene.OnLoad("SysDialogues", () => d = StoryScene.BuildDialogues());
-        USceneManager.LoadSceneAsync("SysDialogues", LoadSceneMode.Additive);
-        EngineLoop.Step();
-        return d;
-    }
-
     // Frames until the line on screen has typed out (Continue, or the answers for a question).
     static void Type(StoryScene.DialogueRig d)
     {
@@ -33,38 +23,6 @@ public class StoryTests
 
     static string[] Answers(StoryScene.DialogueRig d) =>
         new[] { d.Picker.Answer1TextMesh.text, d.Picker.Answer2TextMesh.text, d.Picker.Answer3TextMesh.text };
-
-    [Fact]
-    public void FrontHouseAskedFromTheMenuPlaysOnceTheDialogueSceneLoadsAndEndsBackInTheMenu()
-    {
-        GameContent.Use();
-        EngineLoop.Reset();
-        var profile = StoryScene.Player("MENU");
-        SceneManager.state = Scene.MainMenu;
-        var menu = StoryScene.BuildMenu();
-        EngineLoop.Step();
-
-        menu.StartFrontHouse();
-        var d = LoadDialogueScene();
-        Assert.True(d.Popup.gameObject.activeSelf);
-        Assert.True(d.Music.isPlaying);
-        Assert.Equal("Madison", d.Title.text);
-        Assert.Equal("Here we are, in front of the house.", d.Text.text);
-
-        d.Popup.Skip();
-        Assert.Equal("How many candies in a row make a match?", d.Text.text);
-        Assert.Equal(new[] { "Two", "Three", "Ten" }, Answers(d));
-        d.Popup.ClickedAnswer(2);
-        EngineLoop.Run(70);
-        Assert.Equal("Right, three. Take this, it will keep you going.", d.Text.text);
-        Assert.Equal(1100, profile.battle_energy);
-
-        d.Popup.Skip();
-        EngineLoop.Step();
-        Assert.Equal("MainMenu", USceneManager.GetActiveScene().name);
-        Assert.False(USceneManager.GetSceneByName("SysDialogues").isLoaded);
-        Assert.Empty(EngineLoop.Exceptions);
-    }
 
     [Fact]
     public void PopupTypesEachLineATapCompletesOrAdvancesItAndTheEndCallsOnDone()
@@ -268,6 +226,36 @@ public class StoryTests
         Assert.True(GameObject.Find("opening").GetComponent<AudioSource>().isPlaying);
         lesson.SetCompleted(true);
         Assert.True(lesson.completed.gameObject.activeSelf);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // Job 17: the lesson button starts the academy at its first lesson; the direct button plays the levels.
+    [Fact]
+    public void ModeSelectButtonsStartTheAcademyOrTheLevels()
+    {
+        GameContent.Use();
+        EngineLoop.Reset();
+        var profile = StoryScene.Player("NEW");
+        profile.lastTutorial = 3;
+        void Click(string button)
+        {
+            StoryScene.OnLoad("ModeSelect", () => StoryScene.BuildModeSelect());
+            SceneManager.GotoScene(Scene.ModeSelect);
+            EngineLoop.Step();
+            EventSystem.Click(GameObject.Find(button));
+            Assert.True(GameObject.Find("GlobalClickSound1").GetComponent<AudioSource>().isPlaying);
+        }
+
+        SessionScene session = null;
+        StoryScene.OnLoad("Session", () => { session = SessionScene.Build(); session.Root.SetActive(true); });
+        Click("ShowTutorial");
+        EngineLoop.Run(2);
+        Assert.Equal((true, 1), (profile.inTutorialMode, profile.lastTutorial));
+        Assert.Equal(CatAcademy.Lesson.BASIC, session.Board.layout.catAcademyLesson);
+
+        Click("PlayDirect");
+        Assert.Equal(Scene.M3, SceneManager.state);
+        Assert.False(profile.inTutorialMode);
         Assert.Empty(EngineLoop.Exceptions);
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.SceneManagement (Unity engine): scenes by name or build index, Single and Additive
+// Stand-in for UnityEngine.SceneManagement (Unity engine): scenes by name or build index (SceneUtility names them), Single and Additive
 // loads that complete at the start of the next frame, unloads, sceneLoaded. Scenes are not written, so a
 // loaded scene holds only the objects made while it is active; a Single load destroys every object that is
 // not marked DontDestroyOnLoad.
@@ -39,6 +39,13 @@ namespace UnityEngine.SceneManagement
         public override int GetHashCode() => handle;
         public static bool operator ==(Scene a, Scene b) => a.Equals(b);
         public static bool operator !=(Scene a, Scene b) => !a.Equals(b);
+    }
+
+    public static class SceneUtility
+    {
+        /// <summary>The scene's asset path at that build index, or an empty string outside the build list.</summary>
+        public static string GetScenePathByBuildIndex(int buildIndex) =>
+            buildIndex >= 0 && buildIndex < SceneManager.BuildScenes.Count ? "Assets/Scenes/" + SceneManager.BuildScenes[buildIndex] + ".unity" : "";
     }
 
     public static class SceneManager
