@@ -6,11 +6,13 @@
  * as the save slot. Each dropdown or input handler changes one layout field and then calls
  * Invalidate. Invalidate reassigns the layout, refreshes the info text and controls, clears the
  * pending electrical wall point and teleport, and in normal mode records the level in the player
- * profile.
+ * profile. While the edit panel is shown, Update maps the KEY_* keys to the panels, saving,
+ * reloading and the cell tools, and paints currentItem on the clicked cell.
  */
 using UnityEngine;
 using UnityEngine.UI;
 
+using System.Collections.Generic;
 using System.Globalization;
 
 public class BoardLayoutEditor : MonoBehaviour
@@ -105,6 +107,7 @@ public class BoardLayoutEditor : MonoBehaviour
     public GameObject SaveLoadAcademyLevelPanel;
     public GameObject GoalsLevelPanel;
     public GameObject LevelItemsPanel;
+    public Button LevelItemButton;
 
     public Text InfoText;
     public Text CurrentItemText;
@@ -149,6 +152,14 @@ public class BoardLayoutEditor : MonoBehaviour
     private void Start()
     {
         EditToolsPanel.gameObject.SetActive(false);
+
+        // One button per item in the level-items panel; a click on it picks the item to paint.
+        foreach (BoardItem item in System.Enum.GetValues(typeof(BoardItem)))
+        {
+            Button button = Instantiate(LevelItemButton, LevelItemsPanel.transform);
+            button.GetComponentInChildren<Text>(true).text = GetItemCaption(item);
+            button.onClick.AddListener(() => currentItem = item);
+        }
         
         board.Hajimete();
 
@@ -164,6 +175,137 @@ public class BoardLayoutEditor : MonoBehaviour
         }
     }
    
+
+    /// <summary>
+    /// F3 shows or hides the edit panel. Every other key and the board clicks act only while it is
+    /// shown, so a player's keys and clicks in a level edit nothing. The cell keys and the clicks
+    /// act on the board cell under the pointer.
+    /// </summary>
+    private void Update()
+    {
+        if (Input.GetKeyDown(KEY_TOGGLE_EDIT_PANEL))
+            ToggleEditPanel();
+
+        if (!EditPanel.activeSelf)
+            return;
+
+        if (Input.GetKeyDown(KEY_TOGGLE_SAVE_LOAD_LEVEL))
+        {
+            if (editMode == EditMode.ACADEMY)
+                ToggleSaveLoadAcademyLevel();
+            else
+                ToggleSaveLoadLevel();
+        }
+
+        if (Input.GetKeyDown(KEY_TOGGLE_EDIT_GOALS))
+            ToggleGoalsLevel();
+
+        if (Input.GetKeyDown(KEY_TOGGLE_EDIT_LEVEL))
+            ToggleEditLevelItems();
+
+        if (Input.GetKeyDown(KEY_TOGGLE_TOOLS_PANEL))
+            ToggleToolsPanel();
+
+        if (Input.GetKeyDown(KEY_SAVE))
+        {
+            if (editMode == EditMode.ACADEMY)
+                WriteAcademyLevel(academyLevel);
+            else
+                Write();
+        }
+
+        if (Input.GetKeyDown(KEY_RESET))
+        {
+            if (editMode == EditMode.ACADEMY)
+                ReadAcademyLevel();
+            else
+                Read();
+        }
+
+        if (Input.GetKeyDown(KEY_FORCE_VICTORY))
+            oracle.OnVictory();
+
+        if (Input.GetKeyDown(KEY_FORCE_DEFEAT))
+            oracle.OnDefeat(Oracle.DefeatType.Moves);
+
+        if (Input.GetKeyDown(KEY_MISSING_GOALS))
+            missingGoalHL.HighlightAll();
+
+        if (Input.GetKeyDown(KEY_REMOVE_LAST_WALL_ELECTRICAL))
+        {
+            layout.RemoveWallElectrical(lastElectricalWall.Item1, lastElectricalWall.Item2, lastElectricalWall.Item3, lastElectricalWall.Item4);
+            Invalidate();
+        }
+
+        // Up and down add and remove a row, right and left a column.
+        if (Input.GetKeyDown(KeyCode.UpArrow))
+        {
+            AddRow();
+            Invalidate();
+        }
+
+        if (Input.GetKeyDown(KeyCode.DownArrow))
+        {
+            RemoveRow();
+            Invalidate();
+        }
+
+        if (Input.GetKeyDown(KeyCode.RightArrow))
+        {
+            AddCol();
+            Invalidate();
+        }
+
+        if (Input.GetKeyDown(KeyCode.LeftArrow))
+        {
+            RemoveCol();
+            Invalidate();
+        }
+
+        // The first of the board's own tiles and pieces under the pointer names the cell. Other
+        // objects there may carry a tile too, as the cell selector does, and are passed over.
+        int row = -1, col = -1;
+        foreach (RaycastHit2D hit in Physics2D.RaycastAll(Camera.main.ScreenToWorldPoint(Input.mousePosition), Vector2.zero))
+        {
+            GameObject cell = hit.collider.gameObject;
+            GetCellRowCol(cell, out row, out col);
+            if (row != -1 && (board[row, col] == cell || board.GetBackground(row, col) == cell))
+                break;
+            row = col = -1;
+        }
+
+        if (row == -1)
+            return;
+
+        if (Input.GetKeyDown(KEY_PLACE_POWER_UP))
+        {
+            if (board[row, col] != null)
+                board[row, col].ReturnToSuperPool();
+            board[row, col] = board.powerUpsInBoard.CreatePowerUp(PowerUpsInBoard.PIB.BASIC, row, col);
+        }
+
+        if (Input.GetKeyDown(KEY_SINGLE_DESTROYER) && board[row, col] != null)
+            board.powerUps.ActivateImmediate(PowerUps.Power.DESTROYER_SINGLE_CELL, board[row, col]);
+
+        if (Input.GetKeyDown(KEY_TOGGLE_CELL_VISIBLE))
+        {
+            layout.ToggleProperty(row, col, BoardLayout.Property.VISIBLE);
+            Invalidate();
+        }
+
+        // For example "Cell 2, 3: Blue on Basic, walls: up, breakable: --".
+        if (Input.GetKeyDown(KEY_CELL_INFO))
+        {
+            string piece = board[row, col] != null ? board[row, col].GetComponent<Shape>().Type.ToString() : "--";
+            string tile = board.GetBackground(row, col).GetComponent<BackgroundTile>().Type.ToString();
+            InfoText.text = string.Format("Cell {0}, {1}: {2} on {3}, walls:{4}, breakable:{5}", row, col, piece, tile, GetWallSolidList(row, col), GetWallBreakList(row, col));
+        }
+
+        if (IsMouseButtonDown(0))
+            PaintItem(row, col, false);
+        else if (IsMouseButtonDown(1))
+            PaintItem(row, col, true);
+    }
 
     /// <summary>
     /// Returns the profile's last regular level clamped into 1..OracleData.MAX_LEVELS, or 1 when no
@@ -328,6 +470,159 @@ public class BoardLayoutEditor : MonoBehaviour
     private bool IsMouseButtonDown(int button)
     {
         return Input.GetMouseButtonDown(button) && !Utilities.IsPointerOverUIObject();
+    }
+
+    /// <summary>
+    /// The on/off property that paints each plain item; the other items have members of their own.
+    /// </summary>
+    private static readonly Dictionary<BoardItem, BoardLayout.Property> ItemProperties = new Dictionary<BoardItem, BoardLayout.Property>
+    {
+        { BoardItem.CRATE, BoardLayout.Property.CRATE },
+        { BoardItem.SIMPLE_KEY, BoardLayout.Property.SIMPLE_KEY },
+        { BoardItem.SIMPLE_KEY_EXT, BoardLayout.Property.SIMPLE_KEY_EXT },
+        { BoardItem.DYN_KEY, BoardLayout.Property.DYN_KEY },
+        { BoardItem.DOOR, BoardLayout.Property.DOOR },
+        { BoardItem.EGG, BoardLayout.Property.EGG },
+        { BoardItem.EGG_TARGET, BoardLayout.Property.EGG_TARGET },
+        { BoardItem.TINTABLE, BoardLayout.Property.TINTABLE },
+        { BoardItem.FREE_SWAPPER, BoardLayout.Property.FREE_SWAPPER },
+        { BoardItem.FREE_SWAPPER_MR, BoardLayout.Property.FREE_SWAPPER_MATCH_RESTRICTED },
+        { BoardItem.FISH, BoardLayout.Property.SMELLY_FISH },
+        { BoardItem.CAT, BoardLayout.Property.AVATAR },
+        { BoardItem.NO_FISH_PATH, BoardLayout.Property.NO_SMELLY },
+        { BoardItem.ABSORBABLE, BoardLayout.Property.ABSORBABLE },
+        { BoardItem.PADLOCK, BoardLayout.Property.PADLOCK },
+        { BoardItem.EMPTY_START, BoardLayout.Property.EMPTY_START },
+        { BoardItem.LEAVES, BoardLayout.Property.LEAVES },
+        { BoardItem.STRIPE, BoardLayout.Property.STRIPE },
+        { BoardItem.STRIPE_SOURCE, BoardLayout.Property.STRIPE_SOURCE },
+        { BoardItem.ROCK, BoardLayout.Property.ROCK },
+        { BoardItem.CANNON, BoardLayout.Property.CANNON },
+        { BoardItem.TELEPORT_SOURCE, BoardLayout.Property.TELEPORT_SOURCE },
+        { BoardItem.TELEPORT_DESTINATION, BoardLayout.Property.TELEPORT_DESTINATION },
+        { BoardItem.GLOBE_FISH, BoardLayout.Property.GLOBE_FISH },
+        { BoardItem.GLOBE_FISH_2, BoardLayout.Property.GLOBE_FISH2 },
+        { BoardItem.GLOBE_FISH_3, BoardLayout.Property.GLOBE_FISH3 },
+        { BoardItem.GLOBE_FISH_4, BoardLayout.Property.GLOBE_FISH4 },
+        { BoardItem.BATTLE_SHOOTER, BoardLayout.Property.BATTLE_SHOOTER },
+        { BoardItem.ROYAL_AVATAR, BoardLayout.Property.ROYAL_AVATAR },
+        { BoardItem.ROYAL_PATH, BoardLayout.Property.ROYAL_PATH },
+        { BoardItem.ROYAL_GOAL, BoardLayout.Property.ROYAL_GOAL },
+        { BoardItem.ROYAL_ATTRACTOR, BoardLayout.Property.ROYAL_ATTRACTOR },
+        { BoardItem.ROYAL_TURNIP, BoardLayout.Property.ROYAL_TURNIP },
+        { BoardItem.ROYAL_TURNIP_TARGET, BoardLayout.Property.ROYAL_TURNIP_TARGET },
+        { BoardItem.ROYAL_JUMPER, BoardLayout.Property.ROYAL_JUMPER },
+        { BoardItem.BOSS_BOMB, BoardLayout.Property.BOSS_BOMB },
+    };
+
+    /// <summary>
+    /// Paints currentItem on the cell, or takes it away when remove is set, then shows the change.
+    /// The items that carry a number take it from the digit held (a wall's side as a WallType, an
+    /// absorber's direction, a button's action, a star's type) and are not painted without one.
+    /// The electrical barrier and the teleport link take two clicks: the first only records its
+    /// cell, which Invalidate would drop.
+    /// </summary>
+    private void PaintItem(int row, int col, bool remove)
+    {
+        bool digit = GetAlpha(out int alpha);
+
+        if (ItemProperties.TryGetValue(currentItem, out BoardLayout.Property property))
+            layout.SetProperty(row, col, !remove, property);
+
+        switch (currentItem)
+        {
+            case BoardItem.NONE:
+                return;
+
+            case BoardItem.WALL:
+                if (remove)
+                    layout.ClearWalls(row, col);
+                else if (digit)
+                    layout.ToggleWall(row, col, (WallType)alpha);
+                break;
+
+            case BoardItem.WALL_BREAKABLE:
+                if (remove)
+                    layout.ClearWalls(row, col);
+                else if (digit)
+                    layout.ToggleWallBreakable(row, col, (WallType)alpha);
+                break;
+
+            case BoardItem.WALL_CLEAR:
+                layout.ClearWalls(row, col);
+                break;
+
+            case BoardItem.ELECTRICAL_BARRIER:
+                if (remove)
+                {
+                    var wall = layout.GetWallElectrical(row, col);
+                    layout.RemoveWallElectrical(wall.Item1, wall.Item2, wall.Item3, wall.Item4);
+                }
+                else if (lastElectricalWallPoint == (-1, -1))
+                {
+                    lastElectricalWallPoint = (row, col);
+                    return;
+                }
+                else
+                {
+                    lastElectricalWall = (lastElectricalWallPoint.Item1, lastElectricalWallPoint.Item2, row, col);
+                    layout.AddWallElectrical(lastElectricalWall.Item1, lastElectricalWall.Item2, row, col);
+                }
+                break;
+
+            case BoardItem.TELEPORT_LINK:
+                if (remove)
+                {
+                    layout.UnlinkTeleport(row, col);
+                }
+                else if (lastTeleport == (-1, -1))
+                {
+                    lastTeleport = (row, col);
+                    return;
+                }
+                else
+                {
+                    layout.LinkTeleport(lastTeleport.Item1, lastTeleport.Item2, row, col);
+                }
+                break;
+
+            case BoardItem.ABSORBER:
+                if (remove)
+                    layout.RemoveAbsorber(row, col);
+                else if (digit)
+                    layout.AddAbsorber(row, col, alpha);
+                break;
+
+            case BoardItem.REPELLER:
+                if (remove)
+                    layout.RemoveAbsorberInv(row, col);
+                else if (digit)
+                    layout.AddAbsorberInv(row, col, alpha);
+                break;
+
+            case BoardItem.BUTTON_BASIC:
+                if (remove)
+                    layout.RemoveButton(row, col);
+                else if (digit)
+                    layout.SetButtonAction(row, col, alpha);
+                break;
+
+            case BoardItem.BUTTON_DORMANT:
+                if (remove)
+                    layout.RemoveButtonDormant(row, col);
+                else if (digit)
+                    layout.SetButtonDormantAction(row, col, alpha);
+                break;
+
+            case BoardItem.STAR:
+                if (remove)
+                    layout.RemoveStar(row, col);
+                else if (digit)
+                    layout.SetStarType(row, col, alpha);
+                break;
+        }
+
+        Invalidate();
     }
 
     private void AddRow()

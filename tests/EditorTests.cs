@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -37,6 +38,30 @@ public class EditorTests
     static BoardLayout Saved(string file) => Newtonsoft.Json.JsonConvert.DeserializeObject<BoardLayout>(File.ReadAllText(Path.Combine("lv", file)));
 
     static void NoExceptions() => Assert.True(EngineLoop.Exceptions.Count == 0, string.Join("\n", EngineLoop.Exceptions));
+
+    static void Key(KeyCode key)
+    {
+        Input.Press(key);
+        EngineLoop.Step();
+        Input.Release(key);
+    }
+
+    /// <summary>Clicks the cell with `button`, holding `digit` if one is given.</summary>
+    static void Click(SessionScene s, int row, int col, KeyCode button = KeyCode.Mouse0, KeyCode digit = KeyCode.None)
+    {
+        if (digit != KeyCode.None) Input.Press(digit);
+        s.Tap(row, col, button);
+        if (digit != KeyCode.None) Input.Release(digit);
+        EngineLoop.Step();
+    }
+
+    /// <summary>Clicks the item's button in the level-items panel.</summary>
+    static void Pick(SessionScene s, BoardLayoutEditor.BoardItem item)
+    {
+        string caption = BoardLayoutEditor.GetItemCaption(item);
+        foreach (Text text in s.Editor.LevelItemsPanel.GetComponentsInChildren<Text>(true))
+            if (text.text == caption) EventSystem.Click(text.gameObject);
+    }
 
     // A layout edit is applied to the board at once; the save window writes it to lv/lv-N and its load
     // button brings it back.
@@ -133,6 +158,99 @@ public class EditorTests
             EngineLoop.Step();
             Assert.Equal(2, s.Board.goals.GetGoalCount());
             Assert.Equal(((int)SessionGoalManager.SessionGoalType.GREEN, 12), s.Board.layout.Goals[1]);
+            NoExceptions();
+        });
+    }
+
+    // With the edit panel shown (F3), V hides the cell under the pointer, the up arrow adds a row, F2 writes the
+    // level to lv/lv-N and R reloads it from that file.
+    [Fact]
+    public void EditorKeysHideACellResizeSaveAndReload()
+    {
+        InWorkingCopy(() =>
+        {
+            SessionScene.UseProfile("KEYS", p => p.lastM3level = 2);
+            var s = SessionScene.Play();
+            Key(KeyCode.F3);
+            s.Hover(3, 4);
+            Key(KeyCode.V);
+            Key(KeyCode.UpArrow);
+            Assert.False(s.Board.IsVisibleCell(3, 4));
+            Assert.Equal(9, s.Board.Rows);
+
+            Key(KeyCode.F2);
+            BoardLayout written = Saved("lv-2");
+            Assert.Equal(9, written.Rows);
+            Assert.Equal(new[] { (3, 4) }, written.Hidden.ToArray());
+
+            s.Hover(3, 4);
+            Key(KeyCode.V);
+            Key(KeyCode.DownArrow);
+            Assert.True(s.Board.IsVisibleCell(3, 4));
+            Key(KeyCode.R);
+            Assert.Equal(9, s.Board.Rows);
+            Assert.False(s.Board.IsVisibleCell(3, 4));
+            NoExceptions();
+        });
+    }
+
+    // An item picked in the level-items panel (F6) is painted with a left click: a crate, a wall on the side
+    // of the digit held (1 = up), and an electrical barrier from a first click to a second. A right click
+    // takes a crate away. The items are on the board at once and in the file that F2 writes.
+    [Fact]
+    public void ItemsPickedInThePanelArePaintedOnTheBoardAndSaved()
+    {
+        InWorkingCopy(() =>
+        {
+            SessionScene.UseProfile("PAINT", p => p.lastM3level = 1);
+            var s = SessionScene.Play();
+            Key(KeyCode.F3);
+            Key(KeyCode.F6);
+            Pick(s, BoardLayoutEditor.BoardItem.CRATE);
+            Assert.Equal("CRATE", s.Editor.CurrentItemText.text);
+            Click(s, 1, 1);
+            Click(s, 1, 5);
+            Click(s, 1, 5, KeyCode.Mouse1);
+            Pick(s, BoardLayoutEditor.BoardItem.WALL);
+            Click(s, 3, 3, digit: KeyCode.Alpha1);
+            Pick(s, BoardLayoutEditor.BoardItem.ELECTRICAL_BARRIER);
+            Click(s, 5, 1);
+            Click(s, 5, 4);
+
+            Assert.Equal((true, false), (s.Board.IsCrate(1, 1), s.Board.IsCrate(1, 5)));
+            Assert.True(s.Board.HasWallSolid(3, 3, WallType.Up));
+            Assert.True(s.Board.IsBackgroundType(5, 2, BackgroundTileType.ElectricalPath));
+            Key(KeyCode.F2);
+            BoardLayout written = Saved("lv-1");
+            Assert.Equal(new[] { (1, 1) }, written.Crate.ToArray());
+            Assert.Equal(new[] { (3, 3, WallType.Up) }, written.Wall.ToArray());
+            Assert.Equal(new[] { (5, 1, 5, 4) }, written.WallElectrical.ToArray());
+            NoExceptions();
+        });
+    }
+
+    // With the edit panel hidden, as a player has it, the editor's keys and clicks on the board change nothing.
+    [Fact]
+    public void WithTheEditPanelHiddenKeysAndClicksEditNothing()
+    {
+        InWorkingCopy(() =>
+        {
+            SessionScene.UseProfile("PLAYER", p => p.lastM3level = 1);
+            var s = SessionScene.Play();
+            Key(KeyCode.F3);
+            Key(KeyCode.F6);
+            Pick(s, BoardLayoutEditor.BoardItem.CRATE);
+            Key(KeyCode.F3);
+            Assert.False(s.Editor.EditPanel.activeSelf);
+
+            s.Hover(2, 2);
+            Key(KeyCode.V);
+            Click(s, 4, 4);
+            Key(KeyCode.F2);
+            Assert.True(s.Board.IsVisibleCell(2, 2));
+            Assert.False(s.Board.IsCrate(4, 4));
+            Assert.Empty(s.Board.layout.Crate);
+            Assert.Equal(File.ReadAllText(Path.Combine(root, "lv", "lv-1")), File.ReadAllText("lv/lv-1"));
             NoExceptions();
         });
     }

@@ -824,6 +824,8 @@ public class SessionScene
         e.SaveLoadAcademyLevelPanel = Go("SaveLoadAcademyPanel", e.gameObject, false);
         e.GoalsLevelPanel = Go("GoalsPanel", e.gameObject, false);
         e.LevelItemsPanel = Go("LevelItemsPanel", e.gameObject, false);
+        e.LevelItemButton = UiButton("levelItemButton", Prefabs);
+        Add<Text>("Caption", e.LevelItemButton.gameObject);
         e.InfoText = Add<Text>("InfoText", e.EditPanel);
         e.CurrentItemText = Add<Text>("CurrentItemText", e.EditPanel);
         Dropdown Drop(string n) => Add<Dropdown>(n, e.EditPanel);
