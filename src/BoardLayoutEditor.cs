@@ -399,7 +399,7 @@ public class BoardLayoutEditor : MonoBehaviour
     public static string GetItemCaption(BoardItem item)
     {
         string caption = item.ToString().Replace("_", " ");
-        return myTI.ToTitleCase(caption);
+        return myTI.ToTitleCase(caption.ToLowerInvariant());
     }
     
     private void UpdateCurrentItem()
