@@ -30,6 +30,7 @@ public class LevelPickerEntry : MonoBehaviour
         this.oracle = oracle;
         this.level = level;
         caption.text = level.ToString();
+        button.onClick.AddListener(Click);
     }
 
     public void UpdateLevelVisited()

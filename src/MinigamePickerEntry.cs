@@ -27,6 +27,7 @@ public class MinigamePickerEntry : MonoBehaviour
         this.type = type;
         this.level = level;
         caption.text = level.ToString();
+        button.onClick.AddListener(Click);
     }
 
     public void UpdateLevelVisited()

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using Goal = SessionGoalManager.SessionGoalType;
@@ -660,6 +661,24 @@ public class LevelTests
 
         Assert.Equal(Scene.BoxPuzzle, SceneManager.state);
         Assert.Equal(0, PuzzleManager.RequestedLevel);
+        NoExceptions();
+    }
+
+    // An open entry of either picker, reached through the More menu, answers a click: a level entry plays its
+    // level and a minigame entry starts its scene.
+    [Fact]
+    public void AClickOnAnOpenPickerEntryPlaysItsLevelOrMinigame()
+    {
+        var s = Level(1, p => p.maxM3levelVisited = 12);
+        void Open(string window) { EventSystem.Click(s.Oracle.btnMoreOptions); EventSystem.Click(s.More.transform.Find(window).gameObject); }
+        Open("Levels");
+        EventSystem.Click(s.Oracle.levelPicker.ContainerLevels.GetComponentsInChildren<LevelPickerEntry>()[1].gameObject);
+        s.Settle();
+        Assert.Equal("2", s.Oracle.lblLevel.text);
+
+        Open("Minigames");
+        EventSystem.Click(s.Oracle.levelPicker.SubContainerMinigamesPuzzles.GetComponentInChildren<MinigamePickerEntry>().gameObject);
+        Assert.Equal(Scene.BoxPuzzle, SceneManager.state);
         NoExceptions();
     }
 

@@ -715,6 +715,8 @@ public class SessionScene
         More = o.moreoptions = Add<MenuMoreOptions>("MoreOptions", Root, false);
         More.oracle = o;
         More.gotoTimHideoutButton = Go("GotoHideout", More.gameObject);
+        UiButton("Levels", More.gameObject).onClick.AddListener(More.ShowLevelsWindow);
+        UiButton("Minigames", More.gameObject).onClick.AddListener(More.ShowMinigamesWindow);
         o.options = BuildOptions();
         o.lblLevel = Label("LblLevel", Root);
         o.lblCoins = Label("LblCoins", Root);
@@ -722,7 +724,8 @@ public class SessionScene
         o.btnSkipLevelLoading = Go("SkipLevelLoading", Root);
         o.btnSkipLevelLoadingFill = Add<Image>("SkipLevelLoadingFill", o.btnSkipLevelLoading);
         o.btnSkipLevelLoadedSFX = Emitter("SkipLevelLoadedSFX", Root);
-        o.btnMoreOptions = Go("BtnMoreOptions", Root);
+        o.btnMoreOptions = UiButton("BtnMoreOptions", Root).gameObject;
+        o.btnMoreOptions.GetComponent<Button>().onClick.AddListener(o.OnMoreOptionsRequest);
         o.btnHelpBook = Go("BtnHelpBook", Root);
         o.captionBar = Go("CaptionBar", Root);
         var music = Go("Music", Root);
