@@ -516,7 +516,7 @@ public class HalfLoader : MonoBehaviour
 
     /// <summary>
     /// Two halves with their frames. seqA and seqB keep the last sequence started on each half, and
-    /// DestroyPair removes only the icon objects.
+    /// DestroyPair removes the icons and their frames.
     /// </summary>
     public class Pair
     {
@@ -534,6 +534,10 @@ public class HalfLoader : MonoBehaviour
         {
             if (a != null) Destroy(a);
             if (b != null) Destroy(b);
+            Destroy(boxNormalA);
+            Destroy(boxSelectedA);
+            Destroy(boxNormalB);
+            Destroy(boxSelectedB);
         }
     }
 }

@@ -71,6 +71,7 @@ public static class MinigameScene
         lc.overlay = Obj("overlay", lc);
         lc.bkParticles = Obj("bkParticles", lc);
         h.LevelComplete = lc;
+        UI<Button>("Retry", h).onClick.AddListener(h.RetryLevel);
         go.SetActive(true);
         return h;
     }

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using static MinigameScene;
@@ -68,6 +69,22 @@ public class MinigameTests
         EngineLoop.Step();
         Assert.Equal("2", halves.LabelObjects.text);
         Assert.NotNull(GameObject.Find("piece1_A"));
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // A retry in the middle of a level, from its button, leaves only the new deal's frames.
+    [Fact]
+    public void HalvesRetriedMidLevelShowOnlyTheNewFrames()
+    {
+        Profile("HALF3");
+        var halves = Halves();
+        HalfLoader.RequestedLevel = 0;
+        halves.LoadLevelAccordingToScene();
+        Pick("piece1_A");
+        ClickUI(halves.transform.Find("Retry"));
+        EngineLoop.Step();
+
+        Assert.Equal(4, Object.FindObjectsOfType<Transform>().Count(t => t.name.StartsWith("Box")));
         Assert.Empty(EngineLoop.Exceptions);
     }
 
