@@ -299,6 +299,7 @@ public class SessionScene
             if (i < 2) return Prefab(i == 0 ? "wallSolid" : "wallBreak", typeof(SpriteRenderer), typeof(SessionSequentiable));
             var g = Prefab("extra" + type, typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(SessionSequentiable));
             g.AddComponent<Shape>().Type = type;
+            if (type == ShapeType.Avatar) g.AddComponent<TrailRenderer>();
             if (type == ShapeType.Crate || type == ShapeType.Rock)
             {
                 g.AddComponent<PolygonCollider2D>();

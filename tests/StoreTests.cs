@@ -3,13 +3,14 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using static MinigameScene;
+using static StoreScene;
 using Item = StoreItems.Item;
 
 // Jobs 53-56: entering the hideout, buying, arranging and leaving it, and the end screen.
 public class StoreTests
 {
-    // Job 53: entering shows the owned items where they were left and opens the buy panel with
-    // each remaining item's price and state.
+    // Job 53: entering (the scene's load) shows the owned items where they were left and opens the
+    // buy panel with each remaining item's price and state.
     [Fact]
     public void EnteringTheHideoutShowsOwnedItemsAndWhatCanBeBought()
     {
@@ -17,8 +18,7 @@ public class StoreTests
         player.SetGotStoreItem(Item.GRAMA);
         player.SetGotStoreItem(Item.BED);
         player.store_purchased_items.Add(new SessionPlayerProfile.StorePurchasedItems { name = "Bed", x = 5, y = 6, orderinlayer = 2 });
-        var store = Store();
-        store.Hajimete();
+        var store = Enter();
 
         Assert.False(store.backgrounds[0].gameObject.activeSelf);
         Assert.True(store.backgrounds[1].gameObject.activeSelf);
@@ -48,8 +48,7 @@ public class StoreTests
     public void BuyingAnItemRaisesItsStatTakesTheCoinsAndSaves()
     {
         var player = Profile("BUYER", 150);
-        var store = Store();
-        store.Hajimete();
+        var store = Enter();
         Assert.True(store.msgWelcome.activeSelf);
         var bed2 = BuyButtonOf(store, Item.BED2);
         Assert.False(bed2.GetComponent<Button>().interactable);
@@ -57,7 +56,7 @@ public class StoreTests
         Assert.Equal(MiscStrings.Get("d-item-hp-2") + MiscStrings.Get("d-item-dependency"), Description(bed2));
 
         int attack = player.battle_attack;
-        store.BuyItem(BuyButtonOf(store, Item.BED).gameObject);
+        EventSystem.Click(BuyButtonOf(store, Item.BED).gameObject);
         Assert.True(store.icons[0].gameObject.activeSelf);
         Assert.Equal(attack + 2, player.battle_attack);
         Assert.Equal("50", store.coinsText.text);
@@ -71,7 +70,7 @@ public class StoreTests
         Assert.True(store.statusMessage.activeSelf);
         Assert.Equal(MiscStrings.Get("d-item-attack-2"), store.statusMessage.GetComponentInChildren<TMPro.TMP_Text>().text);
 
-        store.ShowBuyPanel();
+        EventSystem.Click(store.showBuyPanelButton);
         EventSystem.Exit(bed2.gameObject);
         EventSystem.Enter(bed2.gameObject);
         Assert.Equal(MiscStrings.Get("d-item-hp-2") + MiscStrings.Get("d-item-no-coins"), Description(bed2));
@@ -89,10 +88,9 @@ public class StoreTests
         var player = Profile("ALL", 500);
         foreach (Item item in System.Enum.GetValues(typeof(Item)))
             if (item != Item.TREN) player.SetGotStoreItem(item);
-        var store = Store();
-        store.Hajimete();
+        var store = Enter();
         int rate = player.battleAuxRate[0];
-        store.BuyItem(BuyButtonOf(store, Item.TREN).gameObject);
+        EventSystem.Click(BuyButtonOf(store, Item.TREN).gameObject);
         Assert.Equal(rate + 1, player.battleAuxRate[0]);
         Assert.True(store.allPurchasedSound.isPlaying);
         Assert.False(store.showBuyPanelButton.activeSelf);
@@ -100,6 +98,8 @@ public class StoreTests
         Assert.True(store.msgAllPurchased.activeSelf);
         Assert.Empty(EngineLoop.Exceptions);
     }
+
+    static GameObject QuitWindow(StoreItems s, string button) => s.quitConfirmWindow.transform.Find(button).gameObject;
 
     static Vector3 Screen(Transform t) => Camera.main.WorldToScreenPoint(t.position);
 
@@ -123,12 +123,11 @@ public class StoreTests
         player.SetGotStoreItem(Item.TREN);
         SceneManager.GotoScene(Scene.Half);
         player.afterHideoutScene = Scene.Half;
+        var hideout = OnLoad();
         new GameObject("HalfLoader").AddComponent<HalfLoader>().GotoHideout();
         Assert.Equal(Scene.Store, SceneManager.state);
-        EngineLoop.Step();
-        MainCamera();
-        var store = Store();
-        store.Hajimete();
+        EngineLoop.Run(2);
+        var store = hideout.Items;
 
         var tren = store.icons[2].transform;
         Vector3 grab = Screen(tren);
@@ -142,17 +141,17 @@ public class StoreTests
         Assert.Equal(grab.x + 30, Screen(bed).x, 1);
         Assert.Equal(grab.y, Screen(bed).y, 1);
 
-        store.ScrollRight();
+        EventSystem.Click(store.buttonNextItem);
         Assert.Equal(0.0625f, store.scroll.horizontalNormalizedPosition);
-        store.ScrollLeft();
-        store.ScrollLeft();
+        EventSystem.Click(store.buttonPreviousItem);
+        EventSystem.Click(store.buttonPreviousItem);
         Assert.Equal(0f, store.scroll.horizontalNormalizedPosition);
 
-        store.OnButtonQuit();
-        store.QuitNo();
+        EventSystem.Click(store.quitButton);
+        EventSystem.Click(QuitWindow(store, "No"));
         Assert.False(store.quitConfirmWindow.activeSelf);
-        store.OnButtonQuit();
-        store.QuitYes();
+        EventSystem.Click(store.quitButton);
+        EventSystem.Click(QuitWindow(store, "Yes"));
         Assert.Equal(Scene.Half, SceneManager.state);
         var saved = Saved("ARRANGE");
         Assert.Equal(Scene.M3, saved.afterHideoutScene);

@@ -125,6 +125,21 @@ public class TutorialTests
         NoExceptions();
     }
 
+    // A match beside the cat and the first fish lays the fish path, and the cat walks it to the fish.
+    [Fact]
+    public void TheFishPathLessonsCatWalksToTheFishOnceAMatchOpensThePath()
+    {
+        var s = Lesson(3);
+        s.PaintNoMatch();
+        foreach (var (r, c) in new[] { (0, 1), (1, 1), (2, 0) }) s.PutCandy(r, c, ShapeType.Pink);
+        s.SwapCells(2, 0, 2, 1);
+        s.Settle();
+
+        Assert.Equal(ShapeType.Avatar, s.TypeAt(0, 0));
+        Assert.Equal(1, s.Board.GetShapeCount(ShapeType.SmellyFish));
+        NoExceptions();
+    }
+
     // Job 39
     [Fact]
     public void TwoSecondsIntoALevelEveryMissingCrateGetsAMarkerThatLeavesAfterItsBob()
