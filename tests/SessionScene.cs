@@ -299,6 +299,7 @@ public class SessionScene
             if (i < 2) return Prefab(i == 0 ? "wallSolid" : "wallBreak", typeof(SpriteRenderer), typeof(SessionSequentiable));
             var g = Prefab("extra" + type, typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(SessionSequentiable));
             g.AddComponent<Shape>().Type = type;
+            if (type == ShapeType.Avatar) g.AddComponent<TrailRenderer>();
             if (type == ShapeType.Crate || type == ShapeType.Rock)
             {
                 g.AddComponent<PolygonCollider2D>();
@@ -715,6 +716,8 @@ public class SessionScene
         More = o.moreoptions = Add<MenuMoreOptions>("MoreOptions", Root, false);
         More.oracle = o;
         More.gotoTimHideoutButton = Go("GotoHideout", More.gameObject);
+        UiButton("Levels", More.gameObject).onClick.AddListener(More.ShowLevelsWindow);
+        UiButton("Minigames", More.gameObject).onClick.AddListener(More.ShowMinigamesWindow);
         o.options = BuildOptions();
         o.lblLevel = Label("LblLevel", Root);
         o.lblCoins = Label("LblCoins", Root);
@@ -722,7 +725,8 @@ public class SessionScene
         o.btnSkipLevelLoading = Go("SkipLevelLoading", Root);
         o.btnSkipLevelLoadingFill = Add<Image>("SkipLevelLoadingFill", o.btnSkipLevelLoading);
         o.btnSkipLevelLoadedSFX = Emitter("SkipLevelLoadedSFX", Root);
-        o.btnMoreOptions = Go("BtnMoreOptions", Root);
+        o.btnMoreOptions = UiButton("BtnMoreOptions", Root).gameObject;
+        o.btnMoreOptions.GetComponent<Button>().onClick.AddListener(o.OnMoreOptionsRequest);
         o.btnHelpBook = Go("BtnHelpBook", Root);
         o.captionBar = Go("CaptionBar", Root);
         var music = Go("Music", Root);
