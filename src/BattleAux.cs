@@ -269,10 +269,12 @@ public class BattleAux : MonoBehaviour
 
         // Snapping alpha to 0 before the 0.3 s fade makes the text fade in even if it was already
         // visible; the bubble image gets the same treatment.
+        dialogText.DOKill();
         dialogText.DOFade(0, 0);
         dialogText.DOFade(1, 0.3f);
 
         Image img = dialogBubble.GetComponent<Image>();
+        img.DOKill();
         img.DOFade(0, 0);
         img.DOFade(1, 0.3f);
 
