@@ -122,6 +122,8 @@ public class BoardCellHL : MonoBehaviour
     public void Activate(PowerUp powerUp)
     {
         activePowerUp = powerUp;
+        ClearHover();
+        lastHover = null;
     }
 
     public void Deactivate()
