@@ -916,6 +916,10 @@ public class CandyOut : MonoBehaviour
         if (ball == null || target == null)
         {
             Debug.LogWarning(string.Format("Cannon ball with null source or target background. {0},{1} -> {2},{3}", sourceRow, sourceCol, targetRow, targetCol));
+            if (ball != null)
+            {
+                ball.ReturnToSuperPool();
+            }
             return;
         }
         
@@ -1439,6 +1443,10 @@ public class CandyOut : MonoBehaviour
                 teleportedSource.GetComponent<SpriteRenderer>().sortingOrder = originalSourceOrder;
             }
             board.SetLocked(targetRow, targetCol, false);
+            if (teleportedTarget == null)
+            {
+                board.SetLocked(sourceRow, sourceCol, false);
+            }
         });
         sequence.Play();
 
