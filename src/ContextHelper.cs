@@ -76,8 +76,8 @@ public class ContextHelper : MonoBehaviour {
 	public ContextEntry[] entries;
 
 	/// <summary>
-	/// entries sorted into ContextHelpType order and filled once; the fixed index 15 below relies
-	/// on these positions.
+	/// entries sorted into ContextHelpType order and filled once; the repair robot entry is looked
+	/// up by its type below.
 	/// </summary>
 	List<ContextEntry> orderedEntries = new List<ContextEntry>();
 	
@@ -157,17 +157,18 @@ public class ContextHelper : MonoBehaviour {
 						}
 					}
 
+					ContextEntry robotEntry = orderedEntries.Find(e => e.type == ContextHelpType.REPAIR_ROBOT);
 					if (hasActiveRobot)
 					{
 						ce.hoverEntry.SetActive(true);
-						if (orderedEntries[15].hoverEntry != null)
+						if (robotEntry != null && robotEntry.hoverEntry != null)
 						{
-							orderedEntries[15].hoverEntry.SetActive(false);
+							robotEntry.hoverEntry.SetActive(false);
 						}
 					}
-					else
+					else if (robotEntry != null && robotEntry.hoverEntry != null)
 					{
-						orderedEntries[15].hoverEntry.SetActive(true);
+						robotEntry.hoverEntry.SetActive(true);
 					}
 				}
 			}
