@@ -94,7 +94,7 @@ public class LevelCompletePuzzle : MonoBehaviour
 		
 			int pcTotal = SessionPlayerProfile.active.coins;
 			
-			LabelScorePlus.text = string.Format(MiscStrings.Get("puzzle-coins-plus"),earnedCoins);
+			LabelScorePlus.text = string.Format(MiscStrings.Get("puzzle-coins-plus"),coinsEarned);
 			LabelScoreTotal.text = string.Format(MiscStrings.Get("puzzle-coins-updated"),pcTotal);
 			
 			// Marks this puzzle level as completed before the profile is written, so the coins and

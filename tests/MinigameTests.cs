@@ -111,6 +111,7 @@ public class MinigameTests
         ClickScreen(Vector3.zero);
         Wait(4);
         Assert.Equal(2480, player.coins);
+        Assert.Equal(string.Format(MiscStrings.Get("puzzle-coins-plus"), 1980), puzzle.levelComplete.LabelScorePlus.text);
         Assert.True(Saved("PUZ").IsMinigameCompleted(OracleData.MinigameType.Puzzle, 2));
         Assert.False(puzzle.levelComplete.GotoHideoutButton.activeSelf);
 
