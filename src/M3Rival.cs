@@ -48,6 +48,9 @@ public class M3Rival : MonoBehaviour
     private int Energy;
     private int Fury;
 
+    private Coroutine aiControlRoutine;
+    private Sequence hitSequence;
+
     void Awake()
     {
 
@@ -142,10 +145,16 @@ public class M3Rival : MonoBehaviour
         Fury = 0;
         UpdateFuryWidgets();
 
+        if (aiControlRoutine != null)
+        {
+            this.StopCoroutine(aiControlRoutine);
+            aiControlRoutine = null;
+        }
+
         switch (Control)
         {
             case M3RivalControl.AIContinuous:
-                this.StartCoroutine(AIControl());
+                aiControlRoutine = this.StartCoroutine(AIControl());
                 break;
 
             case M3RivalControl.AIFuryMax:
@@ -273,14 +282,23 @@ public class M3Rival : MonoBehaviour
         HitPointsLabel.gameObject.SetActive(true);
 
 
+        Sequence previous = hitSequence;
         Sequence sequence = DOTween.Sequence();
+        hitSequence = sequence;
+        if (previous != null && previous.IsActive())
+        {
+            previous.Kill();
+        }
         sequence.Append(HitPointsLabel.transform.DOMoveY(yPos, 2.5f));
 
         // DOTween kills a finished sequence by default, so this hides the label when the rise ends
         // or when the tween is killed early.
         sequence.OnKill(() =>
             {
-                HitPointsLabel.gameObject.SetActive(false);
+                if (hitSequence == sequence)
+                {
+                    HitPointsLabel.gameObject.SetActive(false);
+                }
             });
 
         sequence.Play();
