@@ -1328,7 +1328,7 @@ public class Oracle : MonoBehaviour {
 		int  n = OracleData.starsPerLevel[currentLevel - 1] + 1;
 		for (int i = 0; i < n; i++)
 		{
-			if (SessionPlayerProfile.active.HasStar(currentLevel - 1, i))
+			if (SessionPlayerProfile.active != null && SessionPlayerProfile.active.HasStar(currentLevel - 1, i))
 			{
 				UtilitySessions.SetBit(ref activeStars, i);
 			}
@@ -1363,6 +1363,8 @@ public class Oracle : MonoBehaviour {
 	{
 		remainingLimitCoins = 0;
 		remainingLimit = 0;
+		if (SessionPlayerProfile.active == null)
+			return;
 		var   mode = SessionPlayerProfile.active.m3Config.mode;
 		switch (mode)
 		{
