@@ -61,7 +61,7 @@ class BoardPathFinder
 
         // Compute
         bool found = false;
-        for (row = 0; row < rows; ++row)
+        for (row = 0; row < rows && !found; ++row)
         {
             for (col = 0; col < cols; ++col)
             {
