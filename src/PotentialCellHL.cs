@@ -16,10 +16,11 @@ public class PotentialCellHL : MonoBehaviour
     List<GameObject> foundShapes = new List<GameObject>();
 
     /// <summary>
-    /// Blue doubles as the "nothing selected" marker, so Update never refreshes highlights started
-    /// for Blue shapes.
+    /// Blue doubles as the "nothing selected" value of shapeType; whether tracking is active is
+    /// kept separately in tracking.
     /// </summary>
     private const ShapeType SHAPE_TYPE_NONE = ShapeType.Blue;
+    private bool tracking;
     private ShapeType shapeType = SHAPE_TYPE_NONE;
 
     public void Hajimete()
@@ -38,6 +39,7 @@ public class PotentialCellHL : MonoBehaviour
         }
         allHL.Clear();
         shapeType = SHAPE_TYPE_NONE;
+        tracking = false;
         foundShapes.Clear();
     }
 
@@ -45,6 +47,7 @@ public class PotentialCellHL : MonoBehaviour
     {
         foundShapes.Clear();
         shapeType = st;
+        tracking = true;
         var list = board.GetAllShapes(st);
         foreach (var go in list)
         {
@@ -76,7 +79,7 @@ public class PotentialCellHL : MonoBehaviour
 
     private void Update()
     {
-        if (shapeType != SHAPE_TYPE_NONE)
+        if (tracking)
         {
             // if any is gone, rehighlight
             var renew = false;
