@@ -207,6 +207,7 @@ public class PotentialMatches : MonoBehaviour
         {
             // Need to fill immediately because no shape to wait for proper filling to happen
             board.Fill();
+            board.EndRefill();
             return;
         }
         
