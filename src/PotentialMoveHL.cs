@@ -208,7 +208,7 @@ public class PotentialMoveHL : MonoBehaviour
         // The move yo-yos endlessly between the two cells, so the cursor swings back and forth
         // until Cancel kills the sequence.
         seq.Append(cursor.transform.DOMove(joinGO.transform.position, duration)
-            .SetLoops(-1, LoopType.Yoyo));
+            .SetLoops(2, LoopType.Yoyo));
         seq.SetLoops(-1);
         seq.Play();
     }
@@ -257,6 +257,7 @@ public class PotentialMoveHL : MonoBehaviour
         // With no match there is no hint: the cursor is hidden, but lastPotentialMatch is kept.
         if (nextPotentialMatch == null || nextPotentialMatch.Count == 0)
         {
+            lastHLCells.Clear();
             Cancel();
             return;
         }
