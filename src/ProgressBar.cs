@@ -27,7 +27,7 @@ public class ProgressBar : MonoBehaviour
             ModeloCircular.fillAmount = TimeAccum / TimeInterval;
             // The percentage is truncated: with TimeInterval 2, it shows 25 after 0.5 s. Updates
             // stop once the elapsed time reaches the interval.
-            txtHorizontal.text = string.Format("{0}", (int)((TimeAccum / TimeInterval) * 100));
+            txtHorizontal.text = string.Format("{0}", (int)(Mathf.Min(TimeAccum / TimeInterval, 1f) * 100));
             txtCircular.text = txtHorizontal.text;
         }
     }
