@@ -568,7 +568,7 @@ public class SessionBoard : MonoBehaviour
             {
                 SuperPool pool = extraPools[i].GetComponent<SuperPool>();
                 pool.Clear();
-                pool.SetPrefab(extraSets[0].tiles[i]);
+                pool.SetPrefab(extraSets[layout.ExtraSet].tiles[i]);
             }
 
             CurrentExtraSet = layout.ExtraSet;
@@ -1541,11 +1541,13 @@ public class SessionBoard : MonoBehaviour
                     if (!isWallBreak && walls[row, column] != null)
                     {
                         walls[row, column].ReturnToSuperPool();
+                        walls[row, column] = null;
                         backgrounds[row, column].GetComponent<BackgroundTile>().Wall = WallType.None;
                     }
                     else if (isWallBreak && wallsBreak[row, column] != null)
                     {
                         wallsBreak[row, column].ReturnToSuperPool();
+                        wallsBreak[row, column] = null;
                         backgrounds[row, column].GetComponent<BackgroundTile>().WallBreak = WallType.None;
                     }
                 }
@@ -2072,6 +2074,7 @@ public class SessionBoard : MonoBehaviour
             match.GetComponent<NeoCharger>().callbackInvoker.Callback.Clear();
             match.GetComponent<NeoCharger>().callbackInvoker.Callback.Add(new SessionCallbacks.SessionCallbackType(callbacks.BattleShooterCallback));
 
+            match.GetComponent<BattleShooter>().OnKilledCallback.Callback.Clear();
             match.GetComponent<BattleShooter>().OnKilledCallback.Callback.Add(new SessionCallbacks.SessionCallbackType(callbacks.BattleShooterKilledCallback));
             match.GetComponent<BattleShooter>().ActivateRandom();
 
@@ -3410,6 +3413,11 @@ public class SessionBoard : MonoBehaviour
                      || (IsMatchableCell(e.Item1, e.Item2) && !swapper.IsShapeInLastSwapMatches(shapes[e.Item1, e.Item2]))));
         foreach (GameObject g in validCellsWithCondition.Shuffle())
         {
+            if (g == null)
+            {
+                continue;
+            }
+
             int row = g.GetComponent<Shape>().Row;
             int col = g.GetComponent<Shape>().Column;
 
@@ -3710,7 +3718,7 @@ public class SessionBoard : MonoBehaviour
     public GameObject GetAnyPadlockNearMiddle()
     {
         // Picks visible cells whose piece is not fallable, which includes padlocked pieces.
-        LoadValidCells(e => IsVisibleCell(e.Item1, e.Item2) && !IsFallable(e.Item1, e.Item2));
+        LoadValidCells(e => IsVisibleCell(e.Item1, e.Item2) && !IsFreeCell(e.Item1, e.Item2) && !IsFallable(e.Item1, e.Item2));
         if (validCellsWithCondition.Count > 0)
         {
             GameObject target = null;
