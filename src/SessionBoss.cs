@@ -126,6 +126,7 @@ public class SessionBoss : MonoBehaviour
     /// and attacks.
     /// </summary>
     private Sequence moveSequence = null;
+    private Coroutine moveCoroutine = null;
     /// <summary>
     /// Index into validPositions of the slot that random movement last chose.
     /// </summary>
@@ -168,8 +169,14 @@ public class SessionBoss : MonoBehaviour
             Activate();
         }
 
-        // This runs after Activate, so a move tween left from an earlier layout cannot drag the
-        // boss away from the position just set.
+        // This runs after Activate, so a move tween or pending move left from an earlier layout
+        // cannot drag the boss away from the position just set.
+        if (moveCoroutine != null)
+        {
+            StopCoroutine(moveCoroutine);
+            moveCoroutine = null;
+        }
+
         if (moveSequence != null)
         {
             moveSequence.Kill();
@@ -818,7 +825,7 @@ public class SessionBoss : MonoBehaviour
             curPosition = pos;
             Debug.Log(string.Format("Boss movement to pos {0}", curPosition));
             // The move starts 1.5 seconds later, and IsMoving stays false until the tween begins.
-            StartCoroutine(MoveAvatarWithDelay(validPositions[curPosition].x, validPositions[curPosition].y, 1.5f));
+            moveCoroutine = StartCoroutine(MoveAvatarWithDelay(validPositions[curPosition].x, validPositions[curPosition].y, 1.5f));
         }
     }
 
