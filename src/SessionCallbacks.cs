@@ -448,8 +448,8 @@ public class SessionCallbacks: MonoBehaviour
         int sourceSortingOrder = -1;
         int targetSortingOrder = -1;
 
-        SpriteRenderer sourceRenderer = source.GetComponent<SpriteRenderer>();
-        SpriteRenderer targetRenderer = target.GetComponent<SpriteRenderer>();
+        SpriteRenderer sourceRenderer = source != null ? source.GetComponent<SpriteRenderer>() : null;
+        SpriteRenderer targetRenderer = target != null ? target.GetComponent<SpriteRenderer>() : null;
 
         // Moving pieces are lifted to the CANDY_SWAP sorting order so they draw above the rest of
         // the board while crossing; a SpriteRenderer is used in preference to a SortingGroup.
