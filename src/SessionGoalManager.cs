@@ -197,6 +197,10 @@ public class SessionGoalManager : MonoBehaviour {
 			trail.ShowTrail( board.GetBossAsTarget(), goal.GetUI(), delegate {
 				goal.UpdateUI();
 				board.sfx1.Play( SFX1.Types.GOAL_TRAIL_END, goal.GetUI() );
+				if ( goal.Reached() && !completedGoals[goal] ) {
+					completedGoals[goal] = true;
+					completedGoalsCount++;
+				}
 			});
 		}
 
