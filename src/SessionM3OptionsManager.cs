@@ -153,11 +153,11 @@ public class SessionM3OptionsManager : MonoBehaviour
                     // director reserved hint
                     stars[i].GetComponent<StarHoverUI>().hint = this.starHints[0];
                     // Slot 0 always takes hint panel 0; other slots take panel 2 when their layout
-                    // entry Star[i] has Item3 equal to 3 and panel 1 otherwise, with the filled
+                    // entry Star[i-1] has Item3 equal to 3 and panel 1 otherwise, with the filled
                     // and empty icon sharing one panel.
                     this.starsEmpty[i].GetComponent<StarHoverUI>().hint = this.starHints[0];
                 }
-                else if (this.oracle.board.layout.Star[i].Item3 != 3)
+                else if (this.oracle.board.layout.Star[i-1].Item3 != 3)
                 {
                     // prop type hint
                     stars[i].GetComponent<StarHoverUI>().hint = this.starHints[1];
