@@ -125,14 +125,18 @@ public class SessionPlayersManager : MonoBehaviour
         // inherit some config from last selected player.
         newPlayerProfile.globalConfig.Fullscreen = lastPlayerFullscreen;
 
-        // Volumes and window size come from OptionsManager only when no player is active.
-        // Otherwise the new profile keeps the class defaults: volume 0.5 and a window width of
-        // zero.
+        // Volumes and window size come from OptionsManager when no player is active.
+        // Otherwise they are taken from the active player's profile.
         if (SessionPlayerProfile.active == null) {
             newPlayerProfile.globalConfig.MusicVolume = OptionsManager.lastGlobalConfig.MusicVolume;
             newPlayerProfile.globalConfig.SoundVolume = OptionsManager.lastGlobalConfig.SoundVolume; 
             newPlayerProfile.globalConfig.WindowWidth = OptionsManager.lastGlobalConfig.WindowWidth;
             newPlayerProfile.globalConfig.WindowHeight = OptionsManager.lastGlobalConfig.WindowHeight;
+        } else {
+            newPlayerProfile.globalConfig.MusicVolume = SessionPlayerProfile.active.globalConfig.MusicVolume;
+            newPlayerProfile.globalConfig.SoundVolume = SessionPlayerProfile.active.globalConfig.SoundVolume;
+            newPlayerProfile.globalConfig.WindowWidth = SessionPlayerProfile.active.globalConfig.WindowWidth;
+            newPlayerProfile.globalConfig.WindowHeight = SessionPlayerProfile.active.globalConfig.WindowHeight;
         }
         SessionPlayerProfile.WritePlayer(newPlayerProfile);
         // Refreshes the cached id list so PlayerExists and the player list see the new profile.
