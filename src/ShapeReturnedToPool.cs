@@ -32,6 +32,10 @@ public class ShapeReturnedToPool : MonoBehaviour, ISuperPoolNotifier
         {
             if (backgroundTile.ColorTweenSequence != null)
             {
+                if (backgroundTile.ColorTweenSequence.active)
+                {
+                    backgroundTile.ColorTweenSequence.Kill();
+                }
                 backgroundTile.ColorTweenSequence = null;
             }
 
