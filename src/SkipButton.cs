@@ -68,18 +68,18 @@ public class SkipButton : MonoBehaviour
             return;
         }
 
-        // Holding K ends the wait. TimeAccum is set to the limit, this frame still adds deltaTime,
+        // Holding K ends the wait. TimeAccum is raised to the limit, this frame still adds deltaTime,
         // and the next frame takes the unlock branch.
         if (Input.GetKey(KeyCode.K))
         {
-            TimeAccum = SecondsToWait;
+            TimeAccum = Mathf.Max(TimeAccum, SecondsToWait);
         }
         if (TimeAccum <= SecondsToWait)
         {
             TimeAccum += Time.deltaTime;
             // Example: 7.5 s into a 15 s wait gives a fillAmount of 0.5 and the text 50%.
             Modelo.fillAmount = TimeAccum / SecondsToWait;
-            TxtPct.text = string.Format("{0}%", (int)((TimeAccum / SecondsToWait) * 100));
+            TxtPct.text = string.Format("{0}%", (int)(Mathf.Min(TimeAccum / SecondsToWait, 1f) * 100));
         }
         else
         {

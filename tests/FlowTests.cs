@@ -153,10 +153,9 @@ public class FlowTests
         var s = new SkipLevel(false);
         EngineLoop.Step();
         Input.Press(KeyCode.K);
-        EngineLoop.Step();
-        Input.Release(KeyCode.K);
-        EngineLoop.Run(2);
+        EngineLoop.Run(3);
         Assert.True(s.Skip.button.interactable);
+        Input.Release(KeyCode.K);
         EventSystem.Click(s.Skip.gameObject);
         Assert.Equal(Scene.M3, SceneManager.state);
     }
