@@ -148,6 +148,7 @@ public class Tutorial : MonoBehaviour
     /// </summary>
     public void BuildLayout()
     {
+        StopAllCoroutines();
         // Removes masks, fill, messages and intro windows left over from a previous layout.
         DeactivateAll();
 

@@ -201,6 +201,21 @@ public class TutorialTests
     }
 
     [Fact]
+    public void ALevelRebuiltWithinTwoSecondsMasksOnceTwoSecondsAfterTheRebuild()
+    {
+        var s = Level(Type.CRATES);
+        var t = s.Board.tutorial;
+        SessionScene.Frames(60);
+        s.Editor.OnTutorialChanged((int)Type.CRATES);
+        SessionScene.Frames(100);
+        Assert.False(t.FillScreen.activeSelf);
+        SessionScene.Frames(60);
+        Assert.True(t.FillScreen.activeSelf);
+        Assert.Single(Active(t.MaskPool));
+        NoExceptions();
+    }
+
+    [Fact]
     public void AHiddenStarTutorialShowsOnlyOnALevelWithASecretStar()
     {
         var s = Level(Type.HIDDEN_STAR_1);
