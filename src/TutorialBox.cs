@@ -35,6 +35,7 @@ public class TutorialBox : MonoBehaviour
     }
     public void Activate(float x, float y, float VerticalDisplacement)
     {
+        gameObject.transform.DOKill();
         if (!gameObject.activeSelf)
         {
             gameObject.transform.position = new Vector3(x, y, 0);
