@@ -76,12 +76,12 @@ public class TypewriterText : MonoBehaviour
             if (m_hasTextChanged == true)
             {
                 totalVisibleCharacters = textInfo.characterCount;
+                maxCount = totalVisibleCharacters;
                 m_hasTextChanged = false;
             }
 
             // When the count shrinks below the progress, the reveal pauses for one second and
-            // starts over from zero; the loop still ends only once progress passes the original
-            // count.
+            // starts over from zero; the loop ends once progress passes the current count.
             if (visibleCount > totalVisibleCharacters)
             {
                 yield return new WaitForSeconds(1.0f);
