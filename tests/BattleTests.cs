@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 using Bullet = BattleBullet.BattleBulletType;
 
-// Jobs 44-46: a boss level - the boss and its chain, the player, the helpers and their bombs and fish, the shooters.
+// A boss level - the boss and its chain, the player, the helpers and their bombs and fish, the shooters.
 public class BattleTests
 {
     static void NoExceptions() => Assert.True(EngineLoop.Exceptions.Count == 0, string.Join("\n", EngineLoop.Exceptions));
@@ -40,7 +40,6 @@ public class BattleTests
         s.Board[2, 2].GetComponent<PowerUpBasicBattle>().Activate(form);
     }
 
-    // Job 44
     [Fact]
     public void TheBossTakesItsDefinitionAndItsAttackEveryOtherMoveHitsThePlayer()
     {
@@ -136,7 +135,6 @@ public class BattleTests
         NoExceptions();
     }
 
-    // Job 45
     [Fact]
     public void TheBossBeatingThePlayerLosesTheLevelToTheBattle()
     {
@@ -158,7 +156,6 @@ public class BattleTests
         NoExceptions();
     }
 
-    // Job 46
     [Fact]
     public void TheHelpersThrowAFishAndABombOntoTheBoardAndSpeak()
     {
@@ -194,7 +191,7 @@ public class BattleTests
         NoExceptions();
     }
 
-    // Shooters (job 35's battle power-up)
+    // Shooters (the battle power-up)
     [Fact]
     public void BossHitsKillAShooterAndTheResurrectPowerUpBringsItBack()
     {

@@ -2,7 +2,7 @@ using System.Diagnostics;
 using System.IO;
 using Xunit;
 
-// Job 1: the start command runs Boot, on a first run and again with a saved player profile.
+// The start command runs Boot, on a first run and again with a saved player profile.
 public class BootTests
 {
     static (int code, string output) RunHost(string saveFolder)

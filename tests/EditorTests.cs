@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-// Job 48: the level editor (BoardLayoutEditor) on the Session scene. Every test works in a temporary copy of
+// The level editor (BoardLayoutEditor) on the Session scene. Every test works in a temporary copy of
 // lv/, so the shipped level files are never written.
 public class EditorTests
 {

@@ -10,7 +10,7 @@ using Xunit;
 using USM = UnityEngine.SceneManagement.SceneManager;
 using static FlowScene;
 
-// Jobs 2-14 and 57-59: splashes, logo, timed skip, prologue, the main menu and its player panels, menu
+// Splashes, logo, timed skip, prologue, the main menu and its player panels, menu
 // dialogues, quit, language and sound; and the scene flow that loads each scene and starts its objects.
 public class FlowTests
 {
@@ -25,7 +25,7 @@ public class FlowTests
 
     static bool Warned(string text) => Debug.Lines.Any(l => l.StartsWith("Warning") && l.Contains(text));
 
-    // Job 2, through Boot's hand-over: with a branding folder the splashes play in name order (a file that is
+    // Through Boot's hand-over: with a branding folder the splashes play in name order (a file that is
     // no image keeps the previous one on screen for its turn), and the player's saved scene survives them.
     [Fact]
     public void SplashesShowEachBrandingImageThenHandOverToTheLogo()
@@ -72,7 +72,7 @@ public class FlowTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // Job 3 and the logo step's loader: MainMenu and Start load together, both scenes' initialisers run, and
+    // The logo and its loader: MainMenu and Start load together, both scenes' initialisers run, and
     // the logo fades in and unloads Start after 3 s, leaving the menu.
     [Fact]
     public void LogoFadesThenUnloadsStartOverTheLoadedMenu()
@@ -118,7 +118,7 @@ public class FlowTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // Job 4: the bars fill, the skip button unlocks after 15 s, and skipping asks for confirmation first.
+    // The bars fill, the skip button unlocks after 15 s, and skipping asks for confirmation first.
     [Fact]
     public void SkipButtonUnlocksAfterItsWaitAndSkipsOnceConfirmed()
     {
@@ -144,7 +144,7 @@ public class FlowTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // Job 4's branches: K ends the wait at once, and with no confirmation window a click skips directly.
+    // The skip's branches: K ends the wait at once, and with no confirmation window a click skips directly.
     [Fact]
     public void PressingKUnlocksAtOnceAndWithoutAWindowTheClickSkips()
     {
@@ -160,7 +160,7 @@ public class FlowTests
         Assert.Equal(Scene.M3, SceneManager.state);
     }
 
-    // Job 5: three texts typed with the player's name, Next shown once typing ends, then the next scene.
+    // Three texts typed with the player's name, Next shown once typing ends, then the next scene.
     [Fact]
     public void PrologueTypesThreeTextsWithThePlayersNameThenMovesOn()
     {
@@ -198,7 +198,7 @@ public class FlowTests
         Assert.Equal(Scene.CalreVikLogo, SceneManager.state);
     }
 
-    // Job 6: in the main-menu state the menu starts its music, shows the logo and turns the heavy objects on.
+    // In the main-menu state the menu starts its music, shows the logo and turns the heavy objects on.
     [Fact]
     public void MainMenuStartsItsMusicAndTurnsItsObjectsOn()
     {
@@ -214,7 +214,7 @@ public class FlowTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // Job 7, through the scene loader: the panel makes the master's player active, applies its screen and
+    // Through the scene loader: the panel makes the master's player active, applies its screen and
     // music settings and greets it.
     [Fact]
     public void MenuLoadMakesTheSavedPlayerActiveAndGreetsIt()
@@ -259,7 +259,7 @@ public class FlowTests
         return m;
     }
 
-    // Job 8: one toggle per saved player, the active one selected; a click moves the selection.
+    // One toggle per saved player, the active one selected; a click moves the selection.
     [Fact]
     public void PlayerListShowsEverySavedPlayerWithTheActiveOneSelected()
     {
@@ -279,7 +279,7 @@ public class FlowTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // Job 9, from an empty save: the window offers a default name, keeps it upper case, and Enter creates the
+    // From an empty save: the window offers a default name, keeps it upper case, and Enter creates the
     // player, who starts the story from its first scene.
     [Fact]
     public void FirstPlayerIsCreatedWithEnterAndStartsTheStory()
@@ -305,7 +305,7 @@ public class FlowTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // Job 9's rules: an empty name is ignored, a taken name asks to play as that player, No returns to the
+    // The new player's rules: an empty name is ignored, a taken name asks to play as that player, No returns to the
     // window and Cancel to the list.
     [Fact]
     public void TakenNameOffersToPlayAsThatPlayer()
@@ -335,7 +335,7 @@ public class FlowTests
         Assert.Single(Directory.GetFiles(SessionPlayerProfile.PLAYER_PROFILE_DIRECTORY, "*.iki"));
     }
 
-    // Job 10: Play resumes the selected player's saved scene, handing its saved level to that scene's loader.
+    // Play resumes the selected player's saved scene, handing its saved level to that scene's loader.
     [Fact]
     public void PlayResumesTheSelectedPlayersSavedScene()
     {
@@ -354,7 +354,7 @@ public class FlowTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // Job 11: Delete asks first; Yes removes the file and rebuilds the list around the remaining player.
+    // Delete asks first; Yes removes the file and rebuilds the list around the remaining player.
     [Fact]
     public void DeletingTheSelectedPlayerAsksThenRebuildsTheList()
     {
@@ -379,7 +379,7 @@ public class FlowTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // Job 12: the old journey button resumes the active player as Play does: a player who never played starts
+    // The old journey button resumes the active player as Play does: a player who never played starts
     // the story, a saved scene gets its saved level; with no players it opens the create window.
     [Fact]
     public void JourneyResumesTheActivePlayersSceneWithItsLevel()
@@ -407,7 +407,7 @@ public class FlowTests
         Assert.True(m.PlayersCreate.activeSelf);
     }
 
-    // Job 13: a dialogue button asks for its room and loads the dialogue scene, where the room starts; a correct
+    // A dialogue button asks for its room and loads the dialogue scene, where the room starts; a correct
     // answer's reward is saved, and the end returns to the main menu, which reloads the player with it.
     [Fact]
     public void FrontHouseButtonPlaysTheDialogueAndItsRewardOutlastsTheReturnToTheMenu()
@@ -461,7 +461,7 @@ public class FlowTests
         Assert.Equal("We made it to the end.", d.Line.text);
     }
 
-    // Job 14: the replay selector lists the levels reached and plays the chosen one.
+    // The replay selector lists the levels reached and plays the chosen one.
     [Fact]
     public void ReplaySelectorListsReachedLevelsAndPlaysTheChosenOne()
     {
@@ -481,7 +481,7 @@ public class FlowTests
         Assert.Equal(Scene.M3, SceneManager.state);
     }
 
-    // Job 14: a clicked text link opens its address; each menu visit lights one more candle.
+    // A clicked text link opens its address; each menu visit lights one more candle.
     [Fact]
     public void LinkOpensItsAddressAndEachVisitLightsOneMoreCandle()
     {
@@ -499,7 +499,7 @@ public class FlowTests
         Assert.Equal(new[] { true, true, false }, candles.Select(c => c.activeSelf));
     }
 
-    // Job 57: quitting asks first and pauses; No resumes, Yes quits.
+    // Quitting asks first and pauses; No resumes, Yes quits.
     [Fact]
     public void QuitAsksForConfirmationWhilePaused()
     {
@@ -521,7 +521,7 @@ public class FlowTests
         Assert.True(Application.HasQuit);
     }
 
-    // Job 58: a language toggle that starts on sets the language; the log filter silences the service.
+    // A language toggle that starts on sets the language; the log filter silences the service.
     [Fact]
     public void LanguageToggleSetsTheLanguageAndTheLogFilterSilencesIt()
     {
@@ -543,7 +543,7 @@ public class FlowTests
         Assert.DoesNotContain(Debug.Lines, l => l.Contains("Current language"));
     }
 
-    // Job 59: sounds load as the scene wakes and play by name, now or later; UI buttons use them.
+    // Sounds load as the scene wakes and play by name, now or later; UI buttons use them.
     [Fact]
     public void SoundsPlayByNameOnceLoaded()
     {
@@ -564,7 +564,7 @@ public class FlowTests
         Assert.True(Warned("Sound not found: missing"));
     }
 
-    // Job 59: new music replaces the playing track after a 0.5 s fade; the same track goes on; an unknown
+    // New music replaces the playing track after a 0.5 s fade; the same track goes on; an unknown
     // name stops the music.
     [Fact]
     public void NewMusicCrossfadesFromThePlayingTrack()

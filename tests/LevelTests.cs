@@ -9,7 +9,7 @@ using Goal = SessionGoalManager.SessionGoalType;
 using Mode = SessionPlayerProfile.M3Config.M3Mode;
 using Profile = SessionPlayerProfile.PlayerProfile;
 
-// Jobs 18-33: a match-3 level in the "Session" scene, from its start through play to its end windows and menus.
+// A match-3 level in the "Session" scene, from its start through play to its end windows and menus.
 public class LevelTests
 {
     const string Id = "TESTER";
@@ -28,7 +28,6 @@ public class LevelTests
 
     static void NoExceptions() => Assert.True(EngineLoop.Exceptions.Count == 0, string.Join("\n", EngineLoop.Exceptions));
 
-    // Job 18
     [Fact]
     public void LevelStartBuildsTheSavedLevelAndRecordsIt()
     {
@@ -74,7 +73,6 @@ public class LevelTests
         NoExceptions();
     }
 
-    // Job 19
     [Fact]
     public void ASwapRemovesTheMatchAndTheBoardRefillsAndCascades()
     {
@@ -145,7 +143,7 @@ public class LevelTests
         NoExceptions();
     }
 
-    // Job 19 (coins) - only a frame with five or more matched pieces pays, one coin each, shown on top of the profile's.
+    // Coins - only a frame with five or more matched pieces pays, one coin each, shown on top of the profile's.
     [Fact]
     public void FiveMatchedPiecesPayFiveCoinsAndThreePayNone()
     {
@@ -161,7 +159,7 @@ public class LevelTests
         NoExceptions();
     }
 
-    // Job 20 - only the pieces of the player's own match count, once their trail reaches the icon.
+    // Only the pieces of the player's own match count, once their trail reaches the icon.
     [Fact]
     public void TheGoalCountsThePlayersMatchedPiecesOfItsColour()
     {
@@ -199,7 +197,6 @@ public class LevelTests
         NoExceptions();
     }
 
-    // Job 21
     [Fact]
     public void ReachingTheGoalWinsAndPaysTheCompletionStar()
     {
@@ -221,7 +218,7 @@ public class LevelTests
         NoExceptions();
     }
 
-    // Job 33 - the star opens upwards, so a match of the player's in the cell above takes it.
+    // The star opens upwards, so a match of the player's in the cell above takes it.
     [Fact]
     public void AMatchBesideTheStarsOpenSideTakesItAndTheDisplayShowsIt()
     {
@@ -303,7 +300,6 @@ public class LevelTests
         NoExceptions();
     }
 
-    // Job 22
     [Fact]
     public void NextAfterAWinPlaysTheFollowingLevelInPlace()
     {
@@ -366,7 +362,6 @@ public class LevelTests
         NoExceptions();
     }
 
-    // Job 23
     [Fact]
     public void RetryRereadsTheLevelAndSavesM3AsTheScene()
     {
@@ -390,7 +385,6 @@ public class LevelTests
         return s;
     }
 
-    // Job 24
     [Fact]
     public void RunningOutOfTimeOpensTheDefeatWindowWithTheTimeOffers()
     {
@@ -431,7 +425,6 @@ public class LevelTests
         NoExceptions();
     }
 
-    // Job 25
     [Fact]
     public void BuyingMovesChargesCoinsAndPlayGoesOn()
     {
@@ -462,7 +455,6 @@ public class LevelTests
         NoExceptions();
     }
 
-    // Job 26
     [Fact]
     public void TheTimeLimitIntroHoldsTheClockUntilClicked()
     {
@@ -495,7 +487,6 @@ public class LevelTests
         NoExceptions();
     }
 
-    // Job 27
     [Fact]
     public void QuitAsksFirstPausesTheClockAndYesGoesToTheMainMenu()
     {
@@ -548,7 +539,6 @@ public class LevelTests
         NoExceptions();
     }
 
-    // Job 28
     [Fact]
     public void TheMoreMenuShowsTheHideoutOnlyOnceUnlockedAndOpensTheOtherWindows()
     {
@@ -569,7 +559,6 @@ public class LevelTests
         NoExceptions();
     }
 
-    // Job 29
     [Fact]
     public void OptionsAreSavedOnCloseAndSetTheHintInterval()
     {
@@ -623,7 +612,6 @@ public class LevelTests
         NoExceptions();
     }
 
-    // Job 30
     [Fact]
     public void TheLevelPickerOpensVisitedLevelsAndPlaysOne()
     {
@@ -682,7 +670,6 @@ public class LevelTests
         NoExceptions();
     }
 
-    // Job 31
     [Fact]
     public void TheHelpBookTurnsPagesInPairsAndHoldsTheClock()
     {
@@ -709,7 +696,6 @@ public class LevelTests
         NoExceptions();
     }
 
-    // Job 32
     [Fact]
     public void ContextHelpShowsWhatTheBoardHoldsAndRemembersTheChoice()
     {

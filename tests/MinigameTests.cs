@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static MinigameScene;
 
-// Jobs 49-52: the halves, the photo puzzle, the trap boxes and the falling balls.
+// The halves, the photo puzzle, the trap boxes and the falling balls.
 public class MinigameTests
 {
     static void Pick(params string[] names)
@@ -11,7 +11,7 @@ public class MinigameTests
         foreach (string n in names) ClickWorld(GameObject.Find(n));
     }
 
-    // Job 49: a halves level loads its label's sprites as pairs; matching them all pays and saves.
+    // A halves level loads its label's sprites as pairs; matching them all pays and saves.
     [Fact]
     public void HalvesLevelPairedToTheEndPaysTheRewardAndLeavesForM3()
     {
@@ -88,7 +88,7 @@ public class MinigameTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // Job 50: the photo is cut into a shuffled 5x5 board; solving it, after a paid hint, reveals
+    // The photo is cut into a shuffled 5x5 board; solving it, after a paid hint, reveals
     // the photo and the next click pays the reward less the hint.
     [Fact]
     public void PuzzleSolvedAfterAHintPaysTheRewardLessTheHint()
@@ -166,7 +166,7 @@ public class MinigameTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // Job 51: a trap level loaded by its key starts the board and the labels; a retry gives back
+    // A trap level loaded by its key starts the board and the labels; a retry gives back
     // the points of the abandoned attempt; the scene entry starts the skip button's count.
     [Fact]
     public void BoxtrapLevelLoadsAndRetryRestoresTheScore()
@@ -221,7 +221,7 @@ public class MinigameTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // Job 52: a spawned group of balls shows in the debug readout; the win screen adds 1500
+    // A spawned group of balls shows in the debug readout; the win screen adds 1500
     // points, saves, opens its window and runs the chosen callback; the quit window's No resumes.
     [Fact]
     public void PinchoSpawnsBallsAndTheWinScreenAddsThePoints()

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The older match-3 generation: rival battles (job 47), charge powers (36), swap hints (40) and tips (43).
+// The older match-3 generation: rival battles, charge powers, swap hints and tips.
 public class OldGenerationTests
 {
     static T Wired<T>(string name, Action<T> wire) where T : MonoBehaviour
@@ -27,7 +27,7 @@ public class OldGenerationTests
 
     static void NoExceptions() => Assert.True(EngineLoop.Exceptions.Count == 0, string.Join("\n", EngineLoop.Exceptions));
 
-    // Jobs 47 and 36: a rival battle beside the board. The hero's Wrath power and the enemy's full fury hit
+    // A rival battle beside the board. The hero's Wrath power and the enemy's full fury hit
     // after the attack effect; healing is capped; a defeated hero stops the board and the lose window's retry
     // restarts the level.
     [Fact]
@@ -85,7 +85,7 @@ public class OldGenerationTests
         NoExceptions();
     }
 
-    // Job 47: the win window. Star 1 is kept from an earlier clear, star 2 is earned by staying within the
+    // The win window. Star 1 is kept from an earlier clear, star 2 is earned by staying within the
     // level's move target and star 3 is lost to a used power; Continue runs the caller's action and clears up.
     [Fact]
     public void WinWindowAwardsStarsAndContinues()
@@ -114,7 +114,7 @@ public class OldGenerationTests
         NoExceptions();
     }
 
-    // Job 47: the old options panel shows the player's settings and stats; a hint speed set on its slider is
+    // The old options panel shows the player's settings and stats; a hint speed set on its slider is
     // saved and applied to the board's hint interval, 0 turns hints off; Exit goes to the main menu.
     [Fact]
     public void OldOptionsPanelSavesTheHintSpeed()
@@ -142,7 +142,7 @@ public class OldGenerationTests
         NoExceptions();
     }
 
-    // Job 47: the level select lists levels 1 to 100 and plays the chosen one on the board at once.
+    // The level select lists levels 1 to 100 and plays the chosen one on the board at once.
     [Fact]
     public void LevelSelectPlaysTheChosenLevel()
     {
@@ -162,7 +162,7 @@ public class OldGenerationTests
         NoExceptions();
     }
 
-    // Job 36: charge grows with removed candies; arming a power drops a half-made selection, takes its cost,
+    // Charge grows with removed candies; arming a power drops a half-made selection, takes its cost,
     // locks the buttons and shows its cursor and cell highlights; Cancel refunds, PowerUsed keeps the cost.
     [Fact]
     public void ChargePowersArmCancelAndSpend()
@@ -211,7 +211,7 @@ public class OldGenerationTests
     static GameObject ShownArrow(Vector3 at) => UnityEngine.Object.FindObjectsOfType<SpriteRenderer>()
         .Select(r => r.gameObject).FirstOrDefault(g => g.name.StartsWith("swapHint") && (g.transform.position - at).magnitude < 0.01f);
 
-    // Job 40: arrows point out the swap that brings a key beside a door and the one that puts an egg on its
+    // Arrows point out the swap that brings a key beside a door and the one that puts an egg on its
     // target, and go when the key does; the picked cell is outlined until the pick is dropped.
     [Fact]
     public void SwapHintsPointAtKeyAndEggMovesAndThePickIsOutlined()
@@ -236,7 +236,7 @@ public class OldGenerationTests
         NoExceptions();
     }
 
-    // Job 43: the shadow destroyer's first tip stays open while its charger is alone in column 4 and row 3
+    // The shadow destroyer's first tip stays open while its charger is alone in column 4 and row 3
     // and no move is made, and slides away after the first move.
     [Fact]
     public void ShadowDestroyerTipClosesAfterTheFirstMove()
@@ -260,7 +260,7 @@ public class OldGenerationTests
         NoExceptions();
     }
 
-    // Job 43: the tips close each other, slide away on their timers, and the right-click tip retires for good.
+    // The tips close each other, slide away on their timers, and the right-click tip retires for good.
     [Fact]
     public void TipsOpenCloseAndRetire()
     {
@@ -297,7 +297,7 @@ public class OldGenerationTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // Job 43: the trap minigame's tips appear at 2, 5.5 and 9 s with a tap animation on the canvas; Deactivate clears all.
+    // The trap minigame's tips appear at 2, 5.5 and 9 s with a tap animation on the canvas; Deactivate clears all.
     [Fact]
     public void BoxtrapTipsPlayInSequenceAndStop()
     {
@@ -330,7 +330,7 @@ public class OldGenerationTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // Job 43: the help book's demo path puts its tiles on the pseudo board's cells, shows them one by one, and loops.
+    // The help book's demo path puts its tiles on the pseudo board's cells, shows them one by one, and loops.
     [Fact]
     public void PseudoPathShowsTilesInTurnAndLoops()
     {

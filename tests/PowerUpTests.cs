@@ -5,7 +5,7 @@ using Xunit;
 using Power = PowerUps.Power;
 using Profile = SessionPlayerProfile.PlayerProfile;
 
-// Jobs 34-35: the boosters of the top bar and the power-ups that long matches leave on the board.
+// The boosters of the top bar and the power-ups that long matches leave on the board.
 public class PowerUpTests
 {
     static void NoExceptions() => Assert.True(EngineLoop.Exceptions.Count == 0, string.Join("\n", EngineLoop.Exceptions));
@@ -34,7 +34,6 @@ public class PowerUpTests
         return s.Board[3, 3];
     }
 
-    // Job 34
     [Fact]
     public void ABoosterFromTheBarBlastsTheRowAndColumnOfTheClickedCell()
     {
@@ -137,7 +136,6 @@ public class PowerUpTests
         NoExceptions();
     }
 
-    // Job 35
     [Fact]
     public void AMatchOfFourLeavesACrossBombOnTheSwappedCellAndAClickFiresIt()
     {

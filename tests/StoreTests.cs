@@ -6,10 +6,10 @@ using static MinigameScene;
 using static StoreScene;
 using Item = StoreItems.Item;
 
-// Jobs 53-56: entering the hideout, buying, arranging and leaving it, and the end screen.
+// Entering the hideout, buying, arranging and leaving it, and the end screen.
 public class StoreTests
 {
-    // Job 53: entering (the scene's load) shows the owned items where they were left and opens the
+    // Entering (the scene's load) shows the owned items where they were left and opens the
     // buy panel with each remaining item's price and state.
     [Fact]
     public void EnteringTheHideoutShowsOwnedItemsAndWhatCanBeBought()
@@ -42,7 +42,7 @@ public class StoreTests
 
     static string Description(StoreButton b) => b.descriptionText.GetComponentInChildren<TMPro.TMP_Text>().text;
 
-    // Job 54: buying reveals the item, raises its battle stat, takes the coins and saves; hovering
+    // Buying reveals the item, raises its battle stat, takes the coins and saves; hovering
     // a locked item tells why.
     [Fact]
     public void BuyingAnItemRaisesItsStatTakesTheCoinsAndSaves()
@@ -112,7 +112,7 @@ public class StoreTests
         EventSystem.Up(go);
     }
 
-    // Job 55: owned items are moved by dragging (the horizontal one along x only, the faller falls
+    // Owned items are moved by dragging (the horizontal one along x only, the faller falls
     // back to its floor), the scroll stays in range, and leaving saves the positions and returns
     // to the scene the hideout was entered from.
     [Fact]
@@ -161,7 +161,7 @@ public class StoreTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // Job 56: the end screen shows the completion figures with their badges; leaving it saves
+    // The end screen shows the completion figures with their badges; leaving it saves
     // M3 level 1 as the place to resume and goes to the main menu.
     [Fact]
     public void EndScreenShowsCompletionAndResumesAtTheFirstLevel()

@@ -1,4 +1,4 @@
-// Jobs 15 (dialogue popup), 16 (story) and 17 (mode select), with the typewriter
+// The dialogue popup, the story and the mode select, with the typewriter
 // that the dialogues type through.
 using System.Linq;
 using UnityEngine;
@@ -229,7 +229,7 @@ public class StoryTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // Job 17: the lesson button starts the academy at its first lesson; the direct button plays the levels.
+    // The lesson button starts the academy at its first lesson; the direct button plays the levels.
     [Fact]
     public void ModeSelectButtonsStartTheAcademyOrTheLevels()
     {

@@ -7,7 +7,7 @@ using Message = TutorialMessages.MessageType;
 using Profile = SessionPlayerProfile.PlayerProfile;
 using Type = Tutorial.TutorialType;
 
-// Jobs 37-39 and 41-42: the hints that find moves and goals, the level tutorials and the Cat Academy lessons.
+// The hints that find moves and goals, the level tutorials and the Cat Academy lessons.
 public class TutorialTests
 {
     static void NoExceptions() => Assert.True(EngineLoop.Exceptions.Count == 0, string.Join("\n", EngineLoop.Exceptions));
@@ -52,7 +52,6 @@ public class TutorialTests
     static Vector3 At(SessionScene s, int r, int c) => s.Board.GetBackground(r, c).transform.position;
     static (float, float) Spot(Vector3 p) => (MathF.Round(p.x, 2), MathF.Round(p.y, 2));
 
-    // Job 37
     [Fact]
     public void AfterTheIdleIntervalTheHintMarksTheOnlyPossibleMoveAndAMoveClearsIt()
     {
@@ -73,7 +72,6 @@ public class TutorialTests
         NoExceptions();
     }
 
-    // Job 38
     [Fact]
     public void TheBasicLessonSlidesTheCursorFromThePieceToMoveToItsPlaceAndHintsAtOnce()
     {
@@ -140,7 +138,6 @@ public class TutorialTests
         NoExceptions();
     }
 
-    // Job 39
     [Fact]
     public void TwoSecondsIntoALevelEveryMissingCrateGetsAMarkerThatLeavesAfterItsBob()
     {
@@ -171,7 +168,6 @@ public class TutorialTests
         NoExceptions();
     }
 
-    // Job 41
     [Fact]
     public void ALevelTutorialMasksItsPiecesAfterTwoSecondsAndAClickAfterItsPauseClosesIt()
     {
@@ -277,7 +273,6 @@ public class TutorialTests
         NoExceptions();
     }
 
-    // Job 42
     [Fact]
     public void WinningALessonMarksItDoneAndNextPlaysTheFollowingLesson()
     {
