@@ -8,6 +8,8 @@
 public static class SortingOrders {
     public static int BACKGROUND_TILE = 0;
     public static int CANDY_OUT_EXPLOSION = 1;
+    public static int CELL_BORDER_NON_CORNER = BACKGROUND_TILE + 1;
+    public static int CELL_BORDER_CORNER = CELL_BORDER_NON_CORNER + 1;
     public static int CANDY = CELL_BORDER_CORNER + 1;
     public static int POWER_UP_ON_BOARD = CANDY;
     public static int CANDY_PADLOCK = 100;
@@ -25,8 +27,6 @@ public static class SortingOrders {
     public static int CANNON_BALL = 121;
     public static int BATTLE_BULLET = 122;
     public static int TELEPORTED = 123;
-    public static int CELL_BORDER_NON_CORNER = BACKGROUND_TILE + 1;
-    public static int CELL_BORDER_CORNER = CELL_BORDER_NON_CORNER + 1;
     public static int CELL_TUBE_NON_CORNER = 130;
     public static int CELL_TUBE_CORNER = CELL_TUBE_NON_CORNER + 1;
     public static int ABOVE_ALL = 200;

@@ -40,6 +40,7 @@ public class LevelTests
         Assert.Equal("0/20", Text(s.Board.goals.Container));
         Assert.True(s.Oracle.background.backgrounds[OracleData.backgroundMap[3]].activeSelf);
         Assert.Equal((3, 3), (Saved.lastM3level, Saved.maxM3levelVisited));
+        Assert.True(s.Board[4, 4].GetComponent<SpriteRenderer>().sortingOrder > SortingOrders.CELL_BORDER_CORNER);
         NoExceptions();
     }
 
