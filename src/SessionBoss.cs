@@ -465,9 +465,10 @@ public class SessionBoss : MonoBehaviour
     {
         int totalDamage = attack;
 
-        // IsEmpty is checked first because GetFirst reads the first item and needs a non-empty
+        // A boss on the move or past the goals takes no damage below, so its chain is left whole.
+        // IsEmpty is checked before GetFirst, which reads the first item and needs a non-empty
         // chain.
-        if (!chain.IsEmpty() && SessionBossChainItem.IsWeakTo(chain.GetFirst(), bulletType))
+        if (!IsMoving() && !board.goals.Reached() && !chain.IsEmpty() && SessionBossChainItem.IsWeakTo(chain.GetFirst(), bulletType))
         {
             board.sfx1.ShakeScreen();
             totalDamage += board.player.GetWeaknessHitWeight();

@@ -128,6 +128,9 @@ public class BattleTests
         Move(s);
         for (int i = 0; i < 300 && boss.position.x == home; i++) EngineLoop.Step();
         Assert.False(s.Board.boss.Damage(100));
+        int chain = ChainLength(s);
+        s.Board.boss.Damage(0, Bullet.TYPE_1);
+        Assert.Equal(chain, ChainLength(s));
 
         SessionScene.Frames(70);
         Assert.Equal(5f, Mathf.Abs(boss.position.x - home), 3);
