@@ -323,8 +323,9 @@ public class HalfLoader : MonoBehaviour
                 Sequence seq = DOTween.Sequence();
                 seq.Join(pickedObject.transform.DOPunchScale(new Vector3(0.01f, 0.01f, 0.01f), 0.2f, 10, 1));
                 seq.Join(pickedObject.GetComponent<SpriteRenderer>().DOFade(0f, 0.5f));
-                // The clicked half hides when its fade sequence is killed, which DOTween also does
-                // on completion by default; the partner hides at once.
+                // The clicked half takes no more clicks and hides when its fade sequence is killed,
+                // which DOTween also does on completion by default; the partner hides at once.
+                pickedObject.GetComponent<BoxCollider2D>().enabled = false;
                 seq.OnKill(() => { pickedObject.SetActive(false); });
                 seq.Play();
 

@@ -11,7 +11,8 @@ public class MinigameTests
         foreach (string n in names) ClickWorld(GameObject.Find(n));
     }
 
-    // A halves level loads its label's sprites as pairs; matching them all pays and saves.
+    // A halves level loads its label's sprites as pairs; a matched half clicked again as it fades
+    // stays matched, and matching them all pays and saves.
     [Fact]
     public void HalvesLevelPairedToTheEndPaysTheRewardAndLeavesForM3()
     {
@@ -24,7 +25,7 @@ public class MinigameTests
         Assert.Equal("2", halves.LabelObjects.text);
         Assert.False(halves.overlay.activeSelf);
 
-        Pick("piece1_A", "piece1_B", "piece2_B", "piece2_A");
+        Pick("piece1_A", "piece1_B", "piece1_B", "piece2_B", "piece2_A");
         Assert.Equal("0", halves.LabelObjects.text);
         Wait(4);
         Assert.Equal(1050, player.coins);
