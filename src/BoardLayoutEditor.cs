@@ -163,6 +163,8 @@ public class BoardLayoutEditor : MonoBehaviour
         
         board.Hajimete();
 
+        // A level or lesson with no file yet is read over this empty layout and keeps it.
+        CreateEmptyLayout();
         if (SessionPlayerProfile.active != null && SessionPlayerProfile.active.inTutorialMode)
         {
             editMode = EditMode.ACADEMY;

@@ -105,6 +105,27 @@ public class EditorTests
         });
     }
 
+    // A level or a lesson with no file yet opens on an empty 1x1 board.
+    [Fact]
+    public void ALevelOrLessonWithNoFileYetOpensOnAnEmptyBoard()
+    {
+        InWorkingCopy(() =>
+        {
+            File.Delete("lv/lv-5");
+            SessionScene.UseProfile("NEW", p => p.lastM3level = 5);
+            var s = SessionScene.Play();
+            Assert.Equal("Lv 5 : 1 x 1", s.Editor.InfoText.text);
+            NoExceptions();
+
+            EngineLoop.Reset();
+            File.Delete("lv/academy-2");
+            SessionScene.UseProfile("NEWLESSON", p => { p.inTutorialMode = true; p.lastTutorial = 2; });
+            s = SessionScene.Play();
+            Assert.Equal("Lv * : 1 x 1", s.Editor.InfoText.text);
+            NoExceptions();
+        });
+    }
+
     // In academy mode the editor reads and writes lesson files; regular saves are refused and the profile's
     // level is left alone.
     [Fact]
