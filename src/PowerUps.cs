@@ -176,10 +176,10 @@ public class PowerUps : MonoBehaviour
 			{
 				int p = ConvertToDashboardPower(activePower);
 
+				board.sound.PlaySoundMisc(SessionsAudioManager.MiscType.CANCEL_ACTION);
+				Rollback();
 				if (p > -1)
 				{
-					board.sound.PlaySoundMisc(SessionsAudioManager.MiscType.CANCEL_ACTION);
-					Rollback();
 					// The refund goes to the armed power's button and is saved to the profile
 					// under the same index.
 					PowerUpInDashboard button = board.powerUpsDashboard.powerUpButtons[p].GetComponent<PowerUpInDashboard>();
